@@ -1,0 +1,109 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Out-of-energy popup with a refill countdown. It blocks other buttons while it is on stage.
+/// </summary>
+public class energyPopup : FContainer
+{
+	
+	private SysFontText timerText;
+	private GameObject timerObject = new GameObject("timerObj");
+	
+	public energyPopup(bool shouldBackToMap)
+	{
+	 	scale = Settings.spriteScale;
+		FSprite bg = new FSprite("bg.png");
+		bg.shader = FShader.halfBlack;
+		bg.scale /= Settings.spriteScale;
+		AddChild(bg);
+
+		FSprite s0 = new FSprite("img_bg_popup2.png");
+		AddChild(s0);
+
+		FSprite s2 = new FSprite(Functions.Localized("img_bg_popup2_03.png"));
+		s2.y += 92;
+		AddChild(s2);
+		
+		FSprite timer = new FSprite(Functions.Localized("img_bg_popup2_07.png"));
+		timer.y += timer.height / 2;
+		timer.x -= timer.width / 2;
+		AddChild(timer);
+
+		HButton noButton = new HButton(Functions.Localized("img_bg_popup2_13.png"));
+		noButton.y -= 98;
+		noButton.x += 110;
+		noButton.data = "no";
+		noButton.SignalRelease += delegate(FButton obj) {
+			if (shouldBackToMap)
+			{
+				Core.instance.GoToPage(new Map());
+			} else {
+				RemoveFromContainer();
+			}
+		};
+		AddChild(noButton);
+
+		HButton buy = new HButton(Functions.Localized("img_bg_popup2_11.png"));
+		buy.y -= 98;
+		buy.x -= 110;
+		buy.data = "yes";
+		buy.SignalRelease += delegate(FButton obj) {
+			Core.instance.GoToPage(new Mall("map"));
+		};
+		AddChild(buy);
+
+		
+		// The timer text object is set up once the buy sprite has a render layer, so its depth can
+		// set the queue that draws the text above it.
+		buy.sprite.HandleFRenderLayerAddedCallback = delegate {
+			timerText = timerObject.AddComponent<SysFontText>();
+			timerText.renderQueue = buy.sprite.depth + 3000;
+			timerText.FontName = "Helvetica-Bold";
+			timerText.FontSize = 24;
+			timerText.Alignment = SysFont.Alignment.Center;
+			timerText.Pivot = SysFontText.PivotAlignment.Center;
+			timerText.transform.position = new Vector3(120 * Settings.spriteScale, timer.y * Settings.spriteScale, 0);
+			Futile.instance.SignalUpdate += Update;
+		};
+		
+	}
+	
+	private void Update() {
+
+		DateTime t = Convert.ToDateTime(Functions.LoadData("energyTime"));
+		DateTime n = System.DateTime.Now;
+		
+		// Countdown to a 30-minute refill from the saved "energyTime". Example: 12.5 minutes
+		// elapsed gives 17.5, shown as 17.
+		double t1 = 30 - (n - t).TotalMinutes;
+		// Seconds come from the Seconds part of the elapsed time only, so they run 60 down to 1.
+		int s2 = 60 - (n - t).Seconds;
+		int t2 = Mathf.FloorToInt((float) t1);
+
+		if(timerText != null) {
+			if(t1 < 0) {
+				timerText.Text = "0:00";	
+			} else {
+				timerText.Text = t2 + ":" + ((s2 < 10) ? "0" + s2 : "" + s2);
+			}
+		}
+	
+	}
+	
+	public override void HandleAddedToStage ()
+	{
+		Futile.buttonsTouchable = false;
+		base.HandleAddedToStage ();
+	}
+	
+	public override void HandleRemovedFromStage ()
+	{
+		Futile.buttonsTouchable = true;
+		Futile.instance.SignalUpdate -= Update;
+		// The timer object is destroyed whether or not the render-layer callback ever ran.
+		GameObject.DestroyImmediate(timerObject);
+		
+		base.HandleRemovedFromStage ();
+	}
+}
