@@ -538,7 +538,7 @@ public class PauseLayer:FContainer {
 	/// zero. The first drop below 5, e.g. 5 to 4, stores the current time under "energyTime" only
 	/// if no such key exists, so an earlier timestamp is kept.
 	/// </summary>
-	void reduceEnergy() {
+	public static void reduceEnergy() {
 		// Convert.ToInt16 throws if the stored "energy" text is not a number.
 		var crr_energy = System.Convert.ToInt16(Functions.LoadData("energy"));
 		if(crr_energy != 0) {
@@ -643,4 +643,79 @@ public class PauseLayer:FContainer {
 			state=="on" ? "button_echo1.png" : "button_echo2.png" );
 	}
 
+}
+
+/// <summary>
+/// Shared helpers: saved values, localized image names, the menu's game setup, level goals and
+/// shuffling.
+/// </summary>
+public class Functions {
+	// Saved values are strings in PlayerPrefs, so PlayerPrefs.DeleteAll clears them too.
+	public static string LoadData(string key) {
+		return PlayerPrefs.GetString(key);
+	}
+
+	public static void SaveData(string key, string value) {
+		PlayerPrefs.SetString(key, value);
+	}
+
+	public static bool hasKey(string key) {
+		return PlayerPrefs.HasKey(key);
+	}
+
+	public static void deleteData(string key) {
+		PlayerPrefs.DeleteKey(key);
+	}
+
+	/// <summary>
+	/// The image's name in the language atlas Core.Start loaded: Chinese Simplified keeps the
+	/// name, other languages use the "_en" image, e.g. "button_ok.png" gives "button_ok_en.png".
+	/// </summary>
+	public static string Localized(string name) {
+		if(Application.systemLanguage == SystemLanguage.ChineseSimplified) {
+			return name;
+		}
+		int dot = name.LastIndexOf(".png");
+		return dot < 0 ? name : name.Insert(dot, "_en");
+	}
+
+	/// <summary>
+	/// Readies Settings for a game started from the menu: no power-ups picked, classic mode
+	/// starting at the first opponent.
+	/// </summary>
+	public static void InitGameConfig() {
+		Settings.powerupTempList = new System.Collections.Generic.List<int>();
+		Settings.classicBossIndex = 0;
+	}
+
+	/// <summary>
+	/// Fills Core.instance.goals with fresh goals of level Settings.level_index. LevelData has one
+	/// line per level, goals separated by ';', each goal "color,width,number".
+	/// </summary>
+	public static void initGoals() {
+		Core.instance.goals = new System.Collections.Generic.List<Goal>();
+		string[] lines = Core.instance.LevelData.text.Split('\n');
+		string line = lines[Convert.ToInt32(Settings.level_index) - 1].Trim();
+		foreach(string part in line.Split(';')) {
+			string[] values = part.Split(',');
+			Goal goal = new Goal();
+			goal.color = Convert.ToInt32(values[0]);
+			goal.width = Convert.ToInt32(values[1]);
+			goal.number = Convert.ToInt32(values[2]);
+			Core.instance.goals.Add(goal);
+		}
+	}
+
+	/// <summary>
+	/// Shuffles the array in place (Fisher-Yates with UnityEngine.Random) and returns it.
+	/// </summary>
+	public static int[] RandomizeArray(int[] array) {
+		for(int i = array.Length - 1; i > 0; i--) {
+			int j = UnityEngine.Random.Range(0, i + 1);
+			int tmp = array[i];
+			array[i] = array[j];
+			array[j] = tmp;
+		}
+		return array;
+	}
 }

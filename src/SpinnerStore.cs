@@ -82,12 +82,11 @@ public class SpinnerStore : FContainer {
 	}
 
 	/// <summary>
-	/// The product id is the fixed prefix plus the button's index 0 to 3. Ids the store does not
-	/// define will not match a product.
+	/// The product id is the fixed prefix plus the button's index 0 to 3.
 	/// </summary>
 	void HandleButtonSignalRelease (FButton obj)
 	{
-		string iapid = "com.example.app.s" + obj.data;
+		string iapid = "com.pridelio.fangkuai.s" + obj.data;
 		Core.IAPPurchase (iapid);
 	}
 }
