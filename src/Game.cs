@@ -419,9 +419,23 @@ public class Game : FContainer, FSingleTouchableInterface {
 		coins += hasPowerUp(2) ? cells * 2 : cells;
 		if(Settings.gameMode == "classic") {
 			Settings.classicBossIndex = (int)Math.Min(12, score / 20000);
+			unlockReached();
 		}
 		scoreLabel.text = score.ToString();
 		coinLabel.text = coins.ToString();
+	}
+
+	// The opponents passed in classic become characters the player may choose (and buy).
+	void unlockReached() {
+		string unlocked = Functions.LoadData("unlockedCharacters");
+		List<string> ids = new List<string>(unlocked.Split(','));
+		for(int i = 0; i < Settings.classicBossIndex; i++) {
+			if(!ids.Contains(Settings.vsOrder[i].ToString())) {
+				ids.Add(Settings.vsOrder[i].ToString());
+				unlocked += "," + Settings.vsOrder[i];
+			}
+		}
+		Functions.SaveData("unlockedCharacters", unlocked);
 	}
 
 	// A single tile counts for a goal of width 1 of its color, a block once for one of width 2 or more.

@@ -45,10 +45,6 @@ public class FNode {
 		if (_container != null) _container.AddChild(this);
 	}
 
-	public void MoveToBottom() {
-		if (_container != null) _container.AddChildAtIndex(this, 0);
-	}
-
 	// True when this node and every container above it are visible.
 	public bool isVisibleOnStage {
 		get {
@@ -97,28 +93,14 @@ public class FContainer : FNode {
 			_childNodes.Add(node);
 			return;
 		}
-		AddChildAtIndex(node, _childNodes.Count);
-	}
-
-	public void AddChildAtIndex(FNode node, int newIndex) {
-		int index = _childNodes.IndexOf(node);
-		if (index >= 0) {
-			_childNodes.RemoveAt(index);
-			_childNodes.Insert(Math.Min(newIndex, _childNodes.Count), node);
-			return;
-		}
 		node.HandleAddedToContainer(this);
-		_childNodes.Insert(Math.Min(newIndex, _childNodes.Count), node);
+		_childNodes.Add(node);
 		if (_isOnStage && !node._isOnStage) node.HandleAddedToStage();
 	}
 
 	public void RemoveChild(FNode node) {
 		if (!_childNodes.Remove(node)) return;
 		node.HandleRemovedFromContainer();
-	}
-
-	public void RemoveAllChildren() {
-		foreach (FNode node in _childNodes.ToArray()) RemoveChild(node);
 	}
 
 	public FNode GetChildAt(int index) { return _childNodes[index]; }
@@ -237,10 +219,6 @@ public class FQuadNode : FFacetNode {
 public class FSprite : FQuadNode {
 	public FSprite(string elementName) {
 		SetElementByName(elementName);
-	}
-
-	public FSprite(FAtlasElement element) {
-		this.element = element;
 	}
 }
 

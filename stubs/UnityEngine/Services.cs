@@ -260,7 +260,7 @@ public class AndroidJavaClass : IDisposable {
 
 // Each message is one line on Console.Error.
 public static class Debug {
-	static string Text(object m) { return m == null ? "Null" : m.ToString(); }
+	static string Text(object m) { return m == null ? "Null" : m.ToString().Replace("\r", "").Replace("\n", " "); }
 	public static void Log(object message) { Console.Error.WriteLine(Text(message)); }
 	public static void Log(object message, Object context) { Log(message); }
 	public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + Text(message)); }
