@@ -257,7 +257,7 @@ public class Core : MonoBehaviour {
             Functions.SaveData("survivalScore", "0");
             Functions.SaveData("spinnerChance", "3");
             PlayerPrefs.SetString("tutorial", "on");
-            PlayerPrefs.SetInt("roundCount", 1);
+            PlayerPrefs.SetInt("roundCount", 0);
             PlayerPrefs.SetInt("showTutorial4", 1);
             PlayerPrefs.SetInt("showTutorial16", 1);
             PlayerPrefs.SetInt("showTutorial8", 1);

@@ -93,7 +93,7 @@ public class GameOverClassic : FContainer
 		coinNO.x = coinLabel.x + 13;
 		AddChild(coinNO);
 		
-		HLabel topScore = new HLabel("number_jiesuan", Functions.LoadData("classicScore"));
+		HLabel topScore = new HLabel("number_jiesuan", Functions.LoadData(Settings.gameMode == "survival" ? "survivalScore" : "classicScore"));
 		topScore.x = 228;
 		topScore.y = 260;
 		topScore.setAlign("right");

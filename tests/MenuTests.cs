@@ -5,13 +5,15 @@ using UnityEngine;
 using Xunit;
 
 // Seeds saved values on a first-started phone, then starts the app again. The static Settings
-// are set back too, as a new process would (Play.Restart keeps them).
+// that carry state between pages are set back too, as in a new process (Play.Restart keeps them).
 public static class Saved {
 	public static void Restart(params string[] keyValues) {
 		for (int i = 0; i + 1 < keyValues.Length; i += 2) {
 			Functions.SaveData(keyValues[i], keyValues[i + 1]);
 		}
-		typeof(Settings).TypeInitializer.Invoke(null, null);
+		Settings.gameMode = "guanka";
+		Settings.mapY = 0f;
+		Settings.mapStage = 1;
 		Play.Restart();
 	}
 
@@ -50,7 +52,7 @@ public class MenuTests {
 		Assert.Single(Play.Buttons("button_classical1_en.png"));
 		FSprite left = Play.Sprites("img_startarrow_left.png")[0];
 		FSprite right = Play.Sprites("img_startarrow_right.png")[0];
-		Assert.True(stage.y == left.y, Settings.gameMode + " " + stage.y + " " + left.y + ScreenPrinter.Print());
+		Assert.Equal(stage.y, left.y);
 		Play.Tap(survival);
 		Assert.Equal(survival.y, left.y);
 		Assert.Equal(survival.y, right.y);
@@ -114,8 +116,8 @@ public class MenuTests {
 		foreach (string s in shows) {
 			Assert.Equal(1, PlayerPrefs.GetInt(s));
 		}
-		Play.TapButton("new_sound2_en.png", 0.1f);
 		Play.TapButton("new_sound1_en.png", 0.1f);
+		Play.TapButton("new_sound2_en.png", 0.1f);
 		Assert.False(FSoundManager.isMuted);
 		Assert.Equal("on", PlayerPrefs.GetString("music"));
 	}

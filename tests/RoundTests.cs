@@ -73,7 +73,7 @@ public class RoundTests {
 		Play.TapButton("icon_1.png");
 		Play.TapButton("button_cha_unlock.png");
 		UnityEngine.Random.seed = 3;
-		Play.TapButton("button_done1_en.png");
+		Play.TapButton("button_done2_en.png");
 		Game g = Assert.IsType<Game>(Play.Page);
 		Assert.True(Play.Shows("Images/img_scene1"));
 		for (int i = 0; i < 80 && Play.Page == g; i++) {
@@ -93,6 +93,27 @@ public class RoundTests {
 		// In the tutorial, back goes on to the slot machine.
 		Play.TapButton("button_backtogame_en.png", 1);
 		Assert.IsType<Spinner>(Play.Page);
+	}
+
+	[Fact]
+	public void ClassicOpponentsMoveOnEvery20000PointsUpToTheLast() {
+		Play.Start();
+		Settings.classicBossIndex = 5;
+		Game g = Open(2, "classic", "1", 1);
+		Assert.Equal(0, Settings.classicBossIndex);
+		g.score = 19900;
+		Drop();
+		Assert.Equal(20000, g.score);
+		Assert.Equal(1, Settings.classicBossIndex);
+		g.score = 990000;
+		for (int i = 0; i < 80 && Play.Page == g; i++) {
+			Drop();
+		}
+		Assert.IsType<GameOverClassic>(Play.Page);
+		Assert.True(g.score > 990000);
+		Assert.Equal(12, Settings.classicBossIndex);
+		Assert.Equal(12, Play.Sprites("c_105.png").Count);
+		Assert.False(Play.Shows("button_cha_lock.png"));
 	}
 
 	[Fact]
@@ -138,6 +159,7 @@ public class RoundTests {
 		Assert.InRange(t, 149.5f, 150.5f);
 		Assert.Equal((33500 + g.coins).ToString(), Play.Coins);
 		Assert.Equal("99999999", Functions.LoadData("survivalScore"));
+		Assert.Single(Play.Find<HLabel>(l => l.text == "99999999"));
 		// The third result shows the popup; back goes to the leaderboard.
 		Play.TapButton("button_ok_en.png");
 		Assert.False(Play.Shows("e_3_en.png"));

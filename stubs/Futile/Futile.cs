@@ -22,6 +22,7 @@ public class Futile : MonoBehaviour {
 	void Awake() {
 		instance = this;
 		stage = null;
+		buttonsTouchable = true;
 	}
 
 	public void Init(FutileParams fparams) {
