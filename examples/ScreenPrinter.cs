@@ -39,10 +39,17 @@ namespace Host {
 			return At(p.x, p.y);
 		}
 
+		// Sprites, buttons and labels whose centre lies beyond the screen's edge by more than the
+		// placeholder's half size are not shown.
+		static bool OnScreen(FNode node) {
+			Vector2 p = node.LocalToGlobal(Vector2.zero);
+			return Mathf.Abs(p.x) <= Futile.screen.halfWidth + 50 && Mathf.Abs(p.y) <= Futile.screen.halfHeight + 50;
+		}
+
 		static void Walk(FContainer container, string indent, StringBuilder sb) {
 			for (int i = 0; i < container.GetChildCount(); i++) {
 				FNode node = container.GetChildAt(i);
-				if (!node.isVisible) {
+				if (!node.isVisible || (!(node is FContainer) || node is FButton || node is HLabel) && !OnScreen(node)) {
 					continue;
 				}
 				if (node is FButton) {

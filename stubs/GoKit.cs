@@ -9,7 +9,7 @@ public enum GoEaseType { Linear, QuadOut, CircIn, CircOut, ExpoOut, QuintOut, Ba
 public enum GoLoopType { RestartFromBeginning, PingPong }
 public enum GoUpdateType { Update, LateUpdate }
 public enum GoDuplicatePropertyRuleType { None, RemoveRunningProperty }
-public enum GoLogLevel { None, Info, Warn, Error }
+public enum GoLogLevel { None, Warn = 2 }
 
 // One property to tween: its name, the given value and whether that value is added to the start.
 public class GoFloatProperty {
@@ -43,7 +43,6 @@ public class GoTweenConfig {
 	internal GoLoopType loopType = GoLoopType.RestartFromBeginning;
 	internal GoEaseType? easeType;
 	internal GoUpdateType updateType = GoUpdateType.Update;
-	internal int id;
 	internal Action<AbstractGoTween> onStartAction, onCompleteAction;
 
 	public GoTweenConfig floatProp(string propertyName, float endValue, bool isRelative = false) {
@@ -53,16 +52,13 @@ public class GoTweenConfig {
 	public GoTweenConfig setDelay(float seconds) { delay = seconds; return this; }
 	public GoTweenConfig setEaseType(GoEaseType type) { easeType = type; return this; }
 	public GoTweenConfig setIterations(int count, GoLoopType type) { iterations = count; loopType = type; return this; }
-	public GoTweenConfig setIterations(int count) { iterations = count; return this; }
 	public GoTweenConfig setUpdateType(GoUpdateType type) { updateType = type; return this; }
-	public GoTweenConfig setId(int value) { id = value; return this; }
+	public GoTweenConfig setId(int value) { return this; }
 	public GoTweenConfig onStart(Action<AbstractGoTween> action) { onStartAction = action; return this; }
 	public GoTweenConfig onComplete(Action<AbstractGoTween> action) { onCompleteAction = action; return this; }
 }
 
 public abstract class AbstractGoTween {
-	public int id;
-	public float delay;
 	public float duration;
 	public int iterations;
 	public GoLoopType loopType;
@@ -84,8 +80,7 @@ public class GoTween : AbstractGoTween {
 		this.duration = duration;
 		properties = config.properties;
 		foreach (GoFloatProperty p in properties) p.bind(target);
-		id = config.id;
-		delay = delayLeft = config.delay;
+		delayLeft = config.delay;
 		iterations = config.iterations;
 		loopType = config.loopType;
 		updateType = config.updateType;
@@ -149,7 +144,7 @@ public class GoTween : AbstractGoTween {
 	}
 }
 
-// The tween runner: a behaviour on a hidden GameObject, made on first use.
+// The tween runner: a behaviour on a GameObject of its own, made on first use.
 public class Go : MonoBehaviour {
 	public static GoEaseType defaultEaseType = GoEaseType.Linear;
 	public static GoDuplicatePropertyRuleType duplicatePropertyRule = GoDuplicatePropertyRuleType.None;
@@ -169,9 +164,7 @@ public class Go : MonoBehaviour {
 	static void ensureRunner() {
 		if (_instance != null) return;
 		_tweens.Clear();
-		GameObject obj = new GameObject("GoKit");
-		obj.hideFlags = HideFlags.HideAndDontSave;
-		_instance = obj.AddComponent<Go>();
+		_instance = new GameObject("GoKit").AddComponent<Go>();
 	}
 
 	public static GoTween to(object target, float duration, GoTweenConfig config) {

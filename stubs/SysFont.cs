@@ -2,11 +2,11 @@
 using UnityEngine;
 
 public class SysFont {
-	public enum Alignment { Left = 0, Center = 1, Right = 2 }
+	public enum Alignment { Left = 0, Center = 1 }
 }
 
 public class SysFontText : MonoBehaviour {
-	public enum PivotAlignment { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+	public enum PivotAlignment { Center = 4 }
 
 	public string Text = "";
 	public string FontName = "";

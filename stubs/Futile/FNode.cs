@@ -193,8 +193,8 @@ public class FQuadNode : FFacetNode {
 		element = Futile.atlasManager.GetElementWithName(elementName);
 	}
 
-	public float anchorX { get { return _anchorX; } set { _anchorX = value; UpdateRect(); } }
-	public float anchorY { get { return _anchorY; } set { _anchorY = value; UpdateRect(); } }
+	public float anchorX { set { _anchorX = value; UpdateRect(); } }
+	public float anchorY { set { _anchorY = value; UpdateRect(); } }
 
 	// The element's rectangle in the node's own (unscaled) coordinates.
 	public Rect textureRect { get { return _textureRect; } }
@@ -224,13 +224,7 @@ public class FSprite : FQuadNode {
 
 // A text line in a bitmap font; kept as text only.
 public class FLabel : FFacetNode {
-	public string fontName;
 	public string text;
-
-	public FLabel(string fontName, string text) {
-		this.fontName = fontName;
-		this.text = text;
-	}
 }
 
 // A sprite that takes touches: it captures a press inside its sprite's textureRect while on stage,
@@ -241,20 +235,14 @@ public class FButton : FContainer, FSingleTouchableInterface {
 	public event Action<FButton> SignalPress;
 	public event Action<FButton> SignalRelease;
 	public event Action<FButton> SignalReleaseOutside;
-	protected string _upElementName, _downElementName, _overElementName, _clickSoundName;
+	protected string _upElementName, _downElementName, _clickSoundName;
 
 	public FButton(string upElementName, string downElementName = null, string overElementName = null, string clickSoundName = null) {
 		_upElementName = upElementName;
 		_downElementName = downElementName;
-		_overElementName = overElementName;
 		_clickSoundName = clickSoundName;
 		sprite = new FSprite(upElementName);
 		AddChild(sprite);
-	}
-
-	public bool usePopupCamera {
-		get { return sprite.usePopupCamera; }
-		set { sprite.usePopupCamera = value; }
 	}
 
 	override public void HandleAddedToStage() {

@@ -48,7 +48,6 @@ public class FRenderLayer {
 	public FShader shader;
 	public bool forPopup;
 	public GameObject _gameObject;
-	public Material _material;
 
 	public FRenderLayer(FShader shader, bool forPopup, int renderQueue) {
 		this.shader = shader;
@@ -56,9 +55,9 @@ public class FRenderLayer {
 		_gameObject = new GameObject("FRenderLayer (" + shader.name + ")");
 		_gameObject.AddComponent<MeshFilter>();
 		MeshRenderer meshRenderer = _gameObject.AddComponent<MeshRenderer>();
-		_material = new Material(shader.shader);
-		_material.renderQueue = renderQueue;
-		meshRenderer.material = _material;
+		Material material = new Material(shader.shader);
+		material.renderQueue = renderQueue;
+		meshRenderer.material = material;
 	}
 
 	// The game's addition: draw this layer with the popup camera, which sees only the "Water" layer.

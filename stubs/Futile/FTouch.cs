@@ -4,11 +4,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public class FTouch {
-	public int fingerId;
 	public Vector2 position;
 	public Vector2 deltaPosition;
-	public TouchPhase phase;
-	public int tapCount = 1;
 }
 
 public interface FSingleTouchableInterface {
@@ -46,7 +43,6 @@ public class FTouchManager {
 			_touch = new FTouch();
 			_touch.position = p;
 			_touch.deltaPosition = Vector2.zero;
-			_touch.phase = TouchPhase.Began;
 			foreach (FSingleTouchableInterface target in OrderedTargets()) {
 				if (!_targets.Contains(target)) continue;
 				if (target.HandleSingleTouchBegan(_touch)) {
@@ -57,7 +53,6 @@ public class FTouchManager {
 		} else if (_captured != null && Input.GetMouseButton(0) && p != _touch.position) {
 			_touch.deltaPosition = p - _touch.position;
 			_touch.position = p;
-			_touch.phase = TouchPhase.Moved;
 			_captured.HandleSingleTouchMoved(_touch);
 		}
 		if (Input.GetMouseButtonUp(0) && _captured != null) {
@@ -65,7 +60,6 @@ public class FTouchManager {
 			_captured = null;
 			_touch.deltaPosition = p - _touch.position;
 			_touch.position = p;
-			_touch.phase = TouchPhase.Ended;
 			target.HandleSingleTouchEnded(_touch);
 		}
 	}

@@ -17,8 +17,6 @@ public class Futile : MonoBehaviour {
 	public event Action SignalUpdate;
 	public event Action SignalLateUpdate;
 
-	GameObject _cameraHolder;
-
 	void Awake() {
 		instance = this;
 		stage = null;
@@ -29,8 +27,7 @@ public class Futile : MonoBehaviour {
 		screen = new FScreen(fparams);
 		displayScale = screen.displayScale;
 		resourceScale = screen.resourceScale;
-		_cameraHolder = new GameObject("FutileCamera");
-		_cameraHolder.AddComponent<Camera>();
+		new GameObject("FutileCamera").AddComponent<Camera>();
 		atlasManager = new FAtlasManager();
 		touchManager = new FTouchManager();
 		stage = new FStage();
@@ -180,7 +177,6 @@ public static class FSoundManager {
 	}
 
 	public static void PlayMusic(string resourceName) { PlayMusic(resourceName, 1f, true); }
-	public static void PlayMusic(string resourceName, float volume) { PlayMusic(resourceName, volume, true); }
 
 	public static void PlayMusic(string resourceName, float volume, bool shouldRestartIfSameSongIsAlreadyPlaying) {
 		if (_currentMusicClip != null && _currentMusicClip.name == resourceName && !shouldRestartIfSameSongIsAlreadyPlaying) return;

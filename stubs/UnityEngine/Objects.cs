@@ -7,14 +7,12 @@ using System.Runtime.ExceptionServices;
 
 namespace UnityEngine {
 
-public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
-public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+public enum SendMessageOptions { RequireReceiver = 0 }
 
 public class Object {
 	string _name;
 	internal bool _destroyed;
 	public virtual string name { get { return _name; } set { _name = value; } }
-	public HideFlags hideFlags;
 	public int GetInstanceID() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 
 	// A destroyed object compares equal to null and is false, as in Unity.
@@ -41,7 +39,6 @@ public class Object {
 		else if (obj is Component c) c.DestroyNow(true);
 		else obj._destroyed = true;
 	}
-	public static void DontDestroyOnLoad(Object obj) { }
 
 	public static Object Instantiate(Object original) {
 		if (original is GameObject g) return g.Clone();
@@ -50,23 +47,8 @@ public class Object {
 		copy.name = original.name + "(Clone)";
 		return copy;
 	}
-	public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-		Object o = Instantiate(original);
-		Transform t = o is GameObject g ? g.transform : o is Component c ? c.transform : null;
-		if (t != null) { t.position = position; t.rotation = rotation; }
-		return o;
-	}
 	public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
-	public static Object FindObjectOfType(Type type) {
-		foreach (GameObject go in Engine._objects) {
-			if (!go.activeInHierarchy) continue;
-			Component c = go.GetComponent(type);
-			if (c != null) return c;
-		}
-		return null;
-	}
-	public static T FindObjectOfType<T>() where T : Object { return FindObjectOfType(typeof(T)) as T; }
 	// The components of that type on active objects, in creation order.
 	public static Object[] FindObjectsOfType(Type type) {
 		List<Object> found = new List<Object>();
@@ -83,7 +65,6 @@ public class GameObject : Object {
 	internal readonly List<Component> _components = new List<Component>();
 	internal bool _active = true;
 	public int layer;
-	public string tag = "Untagged";
 
 	public GameObject() : this("New Game Object") { }
 	public GameObject(string name) {
@@ -91,17 +72,12 @@ public class GameObject : Object {
 		_components.Add(new Transform { _gameObject = this });
 		Engine._objects.Add(this);
 	}
-	public GameObject(string name, params Type[] components) : this(name) {
-		foreach (Type t in components) AddComponent(t);
-	}
 
 	public Transform transform { get { return (Transform)_components[0]; } }
-	public GameObject gameObject { get { return this; } }
 	public bool activeSelf { get { return _active; } }
 	public bool activeInHierarchy { get { return _active && !_destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 	public Camera camera { get { return GetComponent<Camera>(); } }
 	public Renderer renderer { get { return GetComponent<Renderer>(); } }
-	public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 	public static GameObject Find(string name) {
 		foreach (GameObject go in Engine._objects) if (go.name == name && go.activeInHierarchy) return go;
@@ -142,15 +118,6 @@ public class GameObject : Object {
 		foreach (Component c in _components) if (type.IsInstanceOfType(c) && !c._destroyed) return c;
 		return null;
 	}
-	public Component GetComponent(string type) {
-		foreach (Component c in _components) if (c.GetType().Name == type && !c._destroyed) return c;
-		return null;
-	}
-	public T[] GetComponents<T>() {
-		List<T> list = new List<T>();
-		foreach (Component c in _components) if (c is T t && !c._destroyed) list.Add(t);
-		return list.ToArray();
-	}
 
 	// Calls the method of that name (public or not) on every component that has one.
 	public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
@@ -164,7 +131,6 @@ public class GameObject : Object {
 		}
 		if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
 	}
-	public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
 	internal GameObject Clone() {
 		Dictionary<Object, Object> map = new Dictionary<Object, Object>();
@@ -185,7 +151,7 @@ public class GameObject : Object {
 	}
 
 	GameObject CloneTree(Transform parent, Dictionary<Object, Object> map) {
-		GameObject go = new GameObject(name) { _active = false, layer = layer, tag = tag, hideFlags = hideFlags };
+		GameObject go = new GameObject(name) { _active = false, layer = layer };
 		map[this] = go;
 		Transform src = transform, dst = go.transform;
 		map[src] = dst;
@@ -221,14 +187,8 @@ public class Component : Object {
 	public GameObject gameObject { get { return _gameObject; } }
 	public Transform transform { get { return _gameObject.transform; } }
 	public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
-	public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
-	public Camera camera { get { return GetComponent<Camera>(); } }
 	public Renderer renderer { get { return GetComponent<Renderer>(); } }
-	public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 	public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-	public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
-	public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
-	public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _gameObject.SendMessage(methodName, value, options); }
 
 	internal virtual void OnAdded() { }
 	internal virtual Component CloneFor(GameObject go) {
@@ -245,17 +205,13 @@ public class Component : Object {
 	}
 }
 
-public class Transform : Component, IEnumerable {
+public class Transform : Component {
 	internal Transform _parent;
 	internal List<Transform> _children = new List<Transform>();
 	internal Vector3 _localPosition, _localScale = Vector3.one;
 	internal Quaternion _localRotation = Quaternion.identity;
 
-	public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
-	public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
-	public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; } }
-	public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { _localRotation = Quaternion.Euler(value); } }
-	public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+	public Vector3 localScale { set { _localScale = value; } }
 	public Vector3 lossyScale { get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); } }
 	public Quaternion rotation {
 		get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
@@ -266,42 +222,17 @@ public class Transform : Component, IEnumerable {
 		set { _localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
 	}
 	public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.FromToRotation(Vector3.forward, value); } }
-	public Vector3 up { get { return rotation * Vector3.up; } }
-	public Vector3 right { get { return rotation * Vector3.right; } }
 	public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
 	public Vector3 InverseTransformPoint(Vector3 p) {
 		Vector3 s = lossyScale, v = Quaternion.Inverse(rotation) * (p - position);
 		return new Vector3(s.x != 0 ? v.x / s.x : 0, s.y != 0 ? v.y / s.y : 0, s.z != 0 ? v.z / s.z : 0);
 	}
-	public void Translate(Vector3 d) { position = position + d; }
-
-	// Setting the parent keeps the world position, as Unity does.
-	public Transform parent { get { return _parent; } set { SetParent(value, true); } }
-	public void SetParent(Transform p, bool worldPositionStays = true) {
-		Vector3 pos = position;
-		bool was = gameObject.activeInHierarchy;
-		if (_parent != null) _parent._children.Remove(this);
-		_parent = p;
-		if (p != null) p._children.Add(this);
-		if (worldPositionStays) position = pos;
-		if (was != gameObject.activeInHierarchy) Engine.ActivationChanged(gameObject, !was, true);
-	}
-	public int childCount { get { return _children.Count; } }
-	public Transform GetChild(int i) { return _children[i]; }
-	public Transform Find(string n) { foreach (Transform c in _children) if (c.name == n) return c; return null; }
-	public IEnumerator GetEnumerator() { return _children.ToArray().GetEnumerator(); }
+	public Transform parent { get { return _parent; } }
 }
 
 public class Behaviour : Component {
 	bool _enabled = true;
-	public bool enabled {
-		get { return _enabled; }
-		set {
-			if (_enabled == value) return;
-			_enabled = value;
-			if (this is MonoBehaviour b && b._awoken && gameObject.activeInHierarchy) Engine.Call(b, value ? "OnEnable" : "OnDisable");
-		}
-	}
+	public bool enabled { get { return _enabled; } }
 }
 
 public class YieldInstruction { }
@@ -309,7 +240,6 @@ public class WaitForSeconds : YieldInstruction {
 	internal float _seconds;
 	public WaitForSeconds(float seconds) { _seconds = seconds; }
 }
-public class WaitForEndOfFrame : YieldInstruction { }
 public class Coroutine : YieldInstruction {
 	internal MonoBehaviour _owner;
 	internal IEnumerator _routine;
@@ -336,14 +266,6 @@ public class MonoBehaviour : Behaviour {
 		Engine.Step(c);
 		return c;
 	}
-	public Coroutine StartCoroutine(string methodName) {
-		MethodInfo m = Engine.FindMethod(GetType(), methodName, 0);
-		return StartCoroutine((IEnumerator)m.Invoke(this, null));
-	}
-	public void StopCoroutine(Coroutine c) { if (c != null) c._done = true; }
-	public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in Engine._routines) if (c._routine == routine) c._done = true; }
-	public void StopAllCoroutines() { foreach (Coroutine c in Engine._routines) if (ReferenceEquals(c._owner, this)) c._done = true; }
-	public static void print(object message) { Debug.Log(message); }
 }
 
 // The host's side of the engine: it drives frames, resets the world between tests and sends app pause.

@@ -10,18 +10,14 @@ using System.Threading.Tasks;
 
 namespace UnityEngine {
 
-public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-public enum SystemLanguage { Chinese = 6, English = 10, French = 14, German = 15, Japanese = 22, Korean = 23, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42 }
-public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, A = 97, B = 98, P = 112, Menu = 319 }
-public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
+public enum SystemLanguage { Chinese = 6, English = 10, ChineseSimplified = 40 }
+public enum KeyCode { Escape = 27 }
 
 public static class Time {
 	public static float time { get; private set; }
 	public static float deltaTime { get; private set; }
 	public static int frameCount { get; private set; }
-	// Frame time as well, so runs stay repeatable.
-	public static float realtimeSinceStartup { get { return time; } }
-	public static float timeSinceLevelLoad { get { return time; } }
 	internal static void Advance(float dt) { frameCount++; time += dt; deltaTime = dt; }
 	internal static void Reset() { time = 0; deltaTime = 0; frameCount = 0; }
 }
@@ -37,8 +33,6 @@ public static class Input {
 	public static bool GetMouseButton(int button) { return button == 0 && _frameHeld; }
 	public static bool GetMouseButtonUp(int button) { return button == 0 && !_frameHeld && _prevHeld; }
 	public static bool GetKeyDown(KeyCode key) { return _down.Contains(key); }
-	public static bool GetKey(KeyCode key) { return _down.Contains(key); }
-	public static int touchCount { get { return 0; } }
 	internal static void BeginFrame() {
 		_prevHeld = _frameHeld; _frameHeld = _held;
 		_down = _pressed; _pressed = new HashSet<KeyCode>();
@@ -53,15 +47,12 @@ public static class Input {
 public static class Screen {
 	public static int width { get; private set; } = 640;
 	public static int height { get; private set; } = 960;
-	public static float dpi { get { return 320; } }
 	public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
 }
 
 public static class Application {
 	public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 	public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-	public static bool isEditor { get { return false; } }
-	public static int targetFrameRate = 60;
 	public static string persistentDataPath { get; set; } =
 		Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "pridelio", "fangkuai");
 	public static string lastURL;
@@ -121,10 +112,8 @@ public static class PlayerPrefs {
 	}
 	public static void SetString(string key, string value) { Set(key, value ?? ""); }
 	public static void SetInt(string key, int value) { Set(key, value); }
-	public static void SetFloat(string key, float value) { Set(key, value); }
 	public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
 	public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
-	public static float GetFloat(string key, float defaultValue = 0f) { return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
 	public static bool HasKey(string key) { return Values.ContainsKey(key); }
 	public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
 	public static void DeleteAll() { Values.Clear(); Save(); }
@@ -132,7 +121,6 @@ public static class PlayerPrefs {
 
 public class TextAsset : Object {
 	public string text { get; internal set; }
-	public byte[] bytes { get; internal set; }
 }
 
 public static class Resources {
@@ -161,10 +149,8 @@ public static class Resources {
 			file = found[0];
 		}
 		byte[] bytes = File.ReadAllBytes(file);
-		return new TextAsset { name = Path.GetFileNameWithoutExtension(file), bytes = bytes, text = Encoding.UTF8.GetString(bytes) };
+		return new TextAsset { name = Path.GetFileNameWithoutExtension(file), text = Encoding.UTF8.GetString(bytes) };
 	}
-	public static Object Load(string path, Type type) { Object o = Load(path); return o != null && type.IsInstanceOfType(o) ? o : null; }
-	public static T Load<T>(string path) where T : Object { return Load(path) as T; }
 	public static void UnloadUnusedAssets() { }
 	// The same built-in object each time for a name (the built-in font has one shared material).
 	public static Object GetBuiltinResource(Type type, string path) {
@@ -175,12 +161,11 @@ public static class Resources {
 		_builtin[path] = o;
 		return o;
 	}
-	public static T GetBuiltinResource<T>(string path) where T : Object { return (T)GetBuiltinResource(typeof(T), path); }
 	internal static void Reset() { _builtin.Clear(); }
 }
 
 // Fetches http(s) URLs on a background task with one shared HttpClient; file:// URLs are read at once.
-public class WWW : IDisposable {
+public class WWW {
 	static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 	readonly Task _task;
 	byte[] _bytes;
@@ -210,20 +195,11 @@ public class WWW : IDisposable {
 	}
 	public bool isDone { get { return _task.IsCompleted; } }
 	internal void WaitDone() { _task.Wait(); }
-	public float progress { get { return isDone ? 1 : 0; } }
 	public string error { get { return isDone ? _error : null; } }
 	public byte[] bytes { get { return isDone && _bytes != null ? _bytes : new byte[0]; } }
 	public string text { get { return Encoding.UTF8.GetString(bytes); } }
-	// A placeholder texture with the image's size when it is a PNG.
-	public Texture2D texture {
-		get {
-			if (!isDone || _bytes == null) return null;
-			Texture2D t = new Texture2D(2, 2);
-			t.LoadImage(_bytes);
-			return t;
-		}
-	}
-	public void Dispose() { }
+	// A placeholder texture.
+	public Texture2D texture { get { return isDone && _bytes != null ? new Texture2D() : null; } }
 }
 
 public class AndroidJavaException : Exception {
@@ -262,8 +238,6 @@ public class AndroidJavaClass : IDisposable {
 public static class Debug {
 	static string Text(object m) { return m == null ? "Null" : m.ToString().Replace("\r", "").Replace("\n", " "); }
 	public static void Log(object message) { Console.Error.WriteLine(Text(message)); }
-	public static void Log(object message, Object context) { Log(message); }
-	public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + Text(message)); }
 	public static void LogError(object message) { Console.Error.WriteLine("Error: " + Text(message)); }
 	public static void LogException(Exception e) {
 		string at = e.StackTrace == null ? "" : " " + e.StackTrace.Split('\n')[0].Trim();
@@ -272,12 +246,8 @@ public static class Debug {
 }
 
 public struct LayerMask {
-	public int value;
 	static readonly string[] _names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
 	public static int NameToLayer(string name) { return Array.IndexOf(_names, name); }
-	public static string LayerToName(int layer) { return layer >= 0 && layer < _names.Length ? _names[layer] ?? "" : ""; }
-	public static implicit operator int(LayerMask m) { return m.value; }
-	public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
 }
 
 }
