@@ -44,11 +44,7 @@ public static class Play {
 	public static void Restart() {
 		com.pridelio.Base.completePurchases = false;
 		SceneLoader.Load(dataPath);
-		WaitFor(() => Core.instance.now != default(DateTime) || !server_up(), 3f);
-	}
-
-	static bool server_up() {
-		return server != null;
+		WaitFor(() => Core.instance.now != default(DateTime) || server == null, 3f);
 	}
 
 	public static FContainer Page {
