@@ -54,7 +54,7 @@ public static class Application {
 	public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 	public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 	public static string persistentDataPath { get; set; } =
-		Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "pridelio", "fangkuai");
+		Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "puzzle-game");
 	public static string lastURL;
 	public static bool quitRequested;
 	public static void OpenURL(string url) { lastURL = url; Debug.Log("OpenURL: " + url); }
