@@ -8,11 +8,7 @@ using Xunit;
 // A player past the tutorial with a character chosen, and what the system-font texts show.
 static class Seed {
 	public static void Player(int startDaysAgo = 0) {
-		Play.Start();
-		PlayerPrefs.SetString("tutorial", "off");
-		Functions.SaveData("selectedCharacter", "1");
-		Functions.SaveData("startDate", DateTime.Now.AddDays(-startDaysAgo).ToString());
-		Play.Restart();
+		Saved.Menu("startDate", DateTime.Now.AddDays(-startDaysAgo).ToString());
 	}
 
 	// Top to bottom.
