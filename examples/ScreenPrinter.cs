@@ -9,7 +9,7 @@ namespace Host {
 		public static string Print() {
 			StringBuilder sb = new StringBuilder();
 			FContainer page = Core.instance.page;
-			sb.AppendLine("== " + (page == null ? "(none)" : page.GetType().Name) + " ==");
+			sb.AppendLine("== " + (page == null ? "(none)" : page.GetType().Name) + " ==" + (FSoundManager.isMuted ? "  (music muted)" : ""));
 			Walk(Futile.stage, "", sb);
 			foreach (HSysLabel label in UnityEngine.Object.FindObjectsOfType<HSysLabel>()) {
 				TextMesh mesh = label.GetComponent<TextMesh>();

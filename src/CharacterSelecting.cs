@@ -276,7 +276,7 @@ public class CharacterSelecting : FContainer
 				Popup popup2 = new Popup(false, "text_coinzero.png", true);
 
 				popup2.yes.SignalRelease += delegate(FButton obj2) {
-					Core.instance.GoToPage(new Mall("map"));
+					Core.instance.GoToPage(new Mall(Settings.gameMode == "guanka" ? "map" : "intro"));
 					return;
 				};
 

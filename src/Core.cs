@@ -334,6 +334,7 @@ public class Core : MonoBehaviour {
         fparams.AddResolutionLevel (application_width, scaleCoeff, 1.0f, "");
         fparams.origin = new Vector2 (0.5f, 0.5f);
         Futile.instance.Init (fparams);
+        if (PlayerPrefs.GetString("music") == "off") FSoundManager.MuteMusic();
 
         float ratio = Mathf.Round((float)Futile.screen.pixelWidth / 9.0f);
         float numSlot = Mathf.Round((float)Futile.screen.pixelHeight / ratio);

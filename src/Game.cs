@@ -499,15 +499,17 @@ public class Game : FContainer, FSingleTouchableInterface {
 		}
 	}
 
-	bool isPlain(int c, int r, int color) {
-		Puzzle p = board[c, r];
-		return p != null && !p.isMixed && !p.isBomb && !p.isDiamond && (int)p.data == color;
+	// The piece at (x, y) is a tile or block of the color lying wholly inside the rectangle c, r, w, h.
+	bool fits(int x, int y, int c, int r, int w, int h, int color) {
+		Puzzle p = board[x, y];
+		return p != null && !p.isBomb && !p.isDiamond && (int)p.data == color
+			&& p.posX >= c && p.posY >= r && p.posX + p.mixWidth <= c + w && p.posY + p.mixHeight <= r + h;
 	}
 
-	bool allPlain(int c, int r, int w, int h, int color) {
+	bool allFit(int c, int r, int w, int h, int color) {
 		for(int x = c; x < c + w; x++) {
 			for(int y = r; y < r + h; y++) {
-				if(!isPlain(x, y, color)) {
+				if(!fits(x, y, c, r, w, h, color)) {
 					return false;
 				}
 			}
@@ -516,28 +518,29 @@ public class Game : FContainer, FSingleTouchableInterface {
 	}
 
 	/// <summary>
-	/// From the bottom-left, each plain single tile that is the bottom-left corner of a 2x2 or larger
-	/// rectangle of plain tiles of its color becomes one block of the largest such rectangle.
+	/// From the bottom-left, each tile or block that is the bottom-left corner of a 2x2 or larger
+	/// rectangle of tiles and whole blocks of its color becomes one block of the largest such
+	/// rectangle.
 	/// </summary>
 	void mergeBlocks() {
 		for(int r = 0; r < rows - 1; r++) {
 			for(int c = 0; c < cols - 1; c++) {
 				Puzzle keep = board[c, r];
-				if(keep == null || !isPlain(c, r, (int)keep.data)) {
+				if(keep == null || !fits(c, r, c, r, keep.mixWidth, keep.mixHeight, (int)keep.data)) {
 					continue;
 				}
 				int color = (int)keep.data;
-				int bestW = 0;
-				int bestH = 0;
+				int bestW = keep.mixWidth;
+				int bestH = keep.mixHeight;
 				for(int w = 2; c + w <= cols; w++) {
 					for(int h = 2; r + h <= rows; h++) {
-						if(w * h > bestW * bestH && allPlain(c, r, w, h, color)) {
+						if(w * h > bestW * bestH && allFit(c, r, w, h, color)) {
 							bestW = w;
 							bestH = h;
 						}
 					}
 				}
-				if(bestW == 0) {
+				if(bestW == keep.mixWidth && bestH == keep.mixHeight) {
 					continue;
 				}
 				for(int x = c; x < c + bestW; x++) {
@@ -551,7 +554,7 @@ public class Game : FContainer, FSingleTouchableInterface {
 				keep.mixHeight = bestH;
 				keep.isMixed = true;
 				setCells(keep, keep);
-				// The kept tile is the bottom-left one, so no shift puts the block's origin there.
+				// The kept piece is the bottom-left one, so no shift puts the block's origin there.
 				keep.mix(0f, "left");
 			}
 		}

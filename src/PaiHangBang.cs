@@ -160,8 +160,6 @@ public class PaiHangBang : FContainer {
 
 	        Dictionary<string,long> localItems = new Dictionary<string,long>();
 	        
-	        // Scores from 50,000 up to 50,999 match neither branch, so only friends or "Me" are
-	        // listed.
 	        if(myScore < 50 * 1000) {
 	        	localItems.Add("James",50 * 1000);
 	        	localItems.Add("Linda",40 * 1000);
@@ -171,7 +169,7 @@ public class PaiHangBang : FContainer {
 	        	localItems.Add("William",8 * 1000);
 	        	localItems.Add("David",5 * 1000);
 	        }
-	        if(myScore >= 51 * 1000) {
+	        if(myScore >= 50 * 1000) {
 	        	localItems.Add("James",300 * 1000);
 	        	localItems.Add("Linda",250 * 1000);
 	        	localItems.Add("Mary",200 * 1000);

@@ -94,6 +94,9 @@ public class MenuTests {
 		Play.TapButton("button_start_fanhui_en.png");
 		Assert.IsType<Intro>(Play.Page);
 		Assert.True(Play.Shows("button_stage_en.png"), ScreenPrinter.Print());
+		// The saved setting holds at the next start.
+		Play.Restart();
+		Assert.True(FSoundManager.isMuted);
 	}
 
 	[Fact]
@@ -183,5 +186,8 @@ public class CharacterTests {
 		Assert.Equal("1", Functions.LoadData("selectedCharacter"));
 		Play.TapButton("button_confirm_en.png");
 		Assert.IsType<Mall>(Play.Page);
+		// Reached from classic, the shop leads back to the menu.
+		Play.TapButton("img_bg_popup_7.png");
+		Assert.IsType<Intro>(Play.Page);
 	}
 }

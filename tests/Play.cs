@@ -33,8 +33,8 @@ public static class Play {
 	}
 
 	// A first start on a new phone: fresh saved data, the menu shown.
-	public static void Start(bool serverUp = true) {
-		ServerUp = serverUp;
+	public static void Start() {
+		ServerUp = true;
 		dataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dataPath);
 		Restart();

@@ -263,6 +263,20 @@ public class RoundTests {
 		Assert.False(other.isMixed);
 		Assert.Null(g.board[1, 1]);
 		Assert.Equal(0, g.score);
+		// Whole blocks merge too: a red 2x2 block with two red tiles on top, two blue 2x2 blocks stacked.
+		g = Open(5, "classic");
+		Puzzle red = Put(g, 0, 0, 1, 2, 2);
+		Put(g, 0, 2, 1);
+		Put(g, 1, 2, 1);
+		Puzzle blue = Put(g, 2, 0, 3, 2, 2);
+		Puzzle upper = Put(g, 2, 2, 3, 2, 2);
+		TapColumn(5);
+		Drop();
+		Assert.Equal((2, 3), (red.mixWidth, red.mixHeight));
+		Assert.Same(red, g.board[1, 2]);
+		Assert.Equal((2, 4), (blue.mixWidth, blue.mixHeight));
+		Assert.Same(blue, g.board[3, 3]);
+		Assert.Null(upper.container);
 	}
 
 	[Fact]

@@ -81,6 +81,9 @@ public class ServerTests {
 		Assert.IsType<Spinner>(Play.Page);
 		long coins = GM.getCoin();
 		Seed.PullLever(100);
+		// Buttons are blocked for the whole spin.
+		Play.TapButton("img_bg_popup_7.png");
+		Assert.IsType<Spinner>(Play.Page);
 		Dictionary<long, int> heads = new Dictionary<long, int> {
 			{ 500, 10 }, { 2500, 5 }, { 5000, 9 }, { 10000, 4 }, { 25000, 8 },
 			{ 50000, 3 }, { 100000, 7 }, { 250000, 2 }, { 1000000, 13 }
@@ -98,11 +101,18 @@ public class ServerTests {
 
 	[Fact]
 	public void SpinnerButtonWithoutTheServerShowsNoConnection() {
-		Play.Start(false);
+		Seed.Player();
+		Play.ServerUp = false;
 		Play.TapButton("button_zhuanpan.png");
 		Assert.IsType<Intro>(Play.Page);
 		Assert.True(Play.Shows("c_13_en.png"), ScreenPrinter.Print());
 		Assert.False(com.pridelio.fangkuai.Functions.progressShown);
+		// The popup blocks the buttons under it until its own button closes it.
+		Play.TapButton("button_classical1_en.png");
+		Assert.IsType<Intro>(Play.Page);
+		Play.TapButton("button_ok_en.png");
+		Play.TapButton("button_classical1_en.png");
+		Assert.IsType<PaiHangBang>(Play.Page);
 	}
 
 	[Fact]
@@ -167,6 +177,10 @@ public class ServerTests {
 		Assert.Equal(me + 8 * 96 - 392, Seed.Texts().First(t => t.text == "Me").y);
 		Play.TapButton("img_bg_popup_7.png");
 		Assert.IsType<Intro>(Play.Page);
+		// Past 50,000 the other sample players are listed, all above "Me".
+		Functions.SaveData("classicScore", "50500");
+		Play.TapButton("button_classical1_en.png");
+		Assert.Equal(Samples.Append("Me").ToList(), Seed.Column(-70));
 	}
 
 	[Fact]

@@ -261,6 +261,7 @@ public class FButton : FContainer, FSingleTouchableInterface {
 
 	public bool HandleSingleTouchBegan(FTouch touch) {
 		if (!isEnable || !isVisibleOnStage || !Contains(touch)) return false;
+		if (!Futile.buttonsTouchable && !"yes".Equals(data) && !"no".Equals(data)) return false;
 		if (_downElementName != null) sprite.SetElementByName(_downElementName);
 		if (_clickSoundName != null) FSoundManager.PlaySound(_clickSoundName);
 		if (SignalPress != null) SignalPress(this);

@@ -11,7 +11,7 @@ public class Futile : MonoBehaviour {
 	public static FTouchManager touchManager;
 	public static float displayScale = 1f;
 	public static float resourceScale = 1f;
-	// The game's own switch: its own touch targets read it; FButton does not.
+	// Off while a popup or banner is shown: only buttons with data "yes" or "no" take a touch.
 	public static bool buttonsTouchable = true;
 
 	public event Action SignalUpdate;
