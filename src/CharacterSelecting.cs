@@ -294,6 +294,14 @@ public class CharacterSelecting : FContainer
 				{
 					Core.instance.GoToPage(new Map());
 				}
+				else if(_prev == "powerup_paihangbang")
+				{
+					Core.instance.GoToPage(new PowerUpInterface("paihangbang"));
+				}
+				else if(_prev == "powerup_map")
+				{
+					Core.instance.GoToPage(new PowerUpInterface("map"));
+				}
 				else
 				{
 					Core.instance.GoToPage(new Game());

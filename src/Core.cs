@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using System.Runtime.InteropServices;
@@ -398,7 +399,7 @@ public class Core : MonoBehaviour {
 			Debug.Log(www.error);
             yield break;
         }
-        now = Convert.ToDateTime(www.text);
+        now = Convert.ToDateTime(www.text, CultureInfo.InvariantCulture);
         
         Debug.Log("Time received.");
         
@@ -407,7 +408,7 @@ public class Core : MonoBehaviour {
             Functions.SaveData("startDate", www.text);
             shouldShowDailyRewards = true;
         } else {
-            DateTime startDate = Convert.ToDateTime(Functions.LoadData("startDate"));
+            DateTime startDate = Convert.ToDateTime(Functions.LoadData("startDate"), CultureInfo.InvariantCulture);
             System.TimeSpan interval = now - startDate;
             if (interval.Days >= 1) {
                 shouldShowDailyRewards = true;
@@ -437,8 +438,10 @@ public class Core : MonoBehaviour {
     
     public void DelayToExecute(float time, Action command) {
         _delayedTime = Time.time + time;
-        _command = command;
-        Futile.instance.SignalUpdate += updateForDelay;
+        if (_command == null) {
+            Futile.instance.SignalUpdate += updateForDelay;
+        }
+        _command += command;
     }
     
     
@@ -547,7 +550,7 @@ public class Core : MonoBehaviour {
         Dictionary<string, long> dict = new Dictionary<string, long>();
         foreach (DictionaryEntry item in obj) {
             ArrayList arr = (ArrayList)item.Value;
-            dict.Add(arr[0].ToString(), Convert.ToInt64(arr[1]));
+            dict[arr[0].ToString()] = Convert.ToInt64(arr[1]);
         }
 
         List<KeyValuePair<string, long>> sortedList = dict.ToList();
@@ -705,8 +708,8 @@ public class Core : MonoBehaviour {
                 return true;
             }
             
-            DateTime oldTime = Convert.ToDateTime(Functions.LoadData("spinnerTime"));
-            System.TimeSpan interval = Convert.ToDateTime(datestring) - oldTime;
+            DateTime oldTime = Convert.ToDateTime(Functions.LoadData("spinnerTime"), CultureInfo.InvariantCulture);
+            System.TimeSpan interval = Convert.ToDateTime(datestring, CultureInfo.InvariantCulture) - oldTime;
             double hrs = interval.TotalHours;
             Debug.Log(hrs);
             if (hrs > 4) {

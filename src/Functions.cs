@@ -574,7 +574,7 @@ public class PauseLayer:FContainer {
 	{// restart
 		// The restart confirmation only proceeds to the energy check in level mode; other modes
 		// restart straight away.
-		obj.SignalRelease -= HandlePopupyesSignalRelease;
+		obj.SignalRelease -= HandlePopupyesSignalRelease1;
 		if(Settings.gameMode == "guanka") {
 			reduceEnergy();
 			var count = System.Convert.ToInt16(Functions.LoadData("energy"));

@@ -139,9 +139,7 @@ public class HLabel : FContainer
 			for (int i = 0; i < this.seq.Count; i++) {
 				FSprite symbol = this.seq[i];
 				symbol.anchorX = 0f;
-				// Left alignment adds to x instead of assigning it, so calling this twice on the
-				// same sprites shifts them again.
-				symbol.x += symbol.width * i;
+				symbol.x = symbol.width * i;
 			}
 		} else if (_align == "center") {
 			for (int i = 0; i < this.seq.Count; i++) {

@@ -57,10 +57,12 @@ public class HSysLabel : MonoBehaviour {
 	
 	public void setText(string text) {
 		
-		// If text is already shown, its rendered width becomes the wrap limit before the text is
-		// cleared.
+		if (_textMesh == null) {
+			_textMesh = gameObject.GetComponent<TextMesh>();
+		}
+		
+		// Text already shown is cleared first.
 		if(_textMesh.text.Length != 0) {
-			maxLength = _textMesh.renderer.bounds.size.x;
 			_textMesh.text = string.Empty;
 		}
 		
@@ -77,6 +79,9 @@ public class HSysLabel : MonoBehaviour {
 	}
 	
 	public void simpleSetText(string text) {
+		if (_textMesh == null) {
+			_textMesh = gameObject.GetComponent<TextMesh>();
+		}
 		_textMesh.text = text;
 	}
 	

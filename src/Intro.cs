@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public class Intro : FContainer
@@ -275,7 +276,7 @@ public class Intro : FContainer
 			copyright.y -= 56 * Settings.spriteScale;
 			store.y -= 56 * Settings.spriteScale;
 			setup.y -= 56 * Settings.spriteScale;
-			zhuanpan.y -= 56;
+			zhuanpan.y -= 56 * Settings.spriteScale;
 			moregame.y -= 56 * Settings.spriteScale;
 			zhong.y -= 56 * Settings.spriteScale;
 		}
@@ -293,7 +294,7 @@ public class Intro : FContainer
 
 	private void Update()
 	{
-		if(Input.GetKeyDown(KeyCode.Escape))
+		if(Input.GetKeyDown(KeyCode.Escape) && Application.platform == RuntimePlatform.Android)
 		{
 			using(AndroidJavaClass jc = new AndroidJavaClass("com.pridelio.fangkuai.Functions")) {
 				jc.CallStatic("exit");
@@ -561,7 +562,7 @@ public class Intro : FContainer
 			
 			Functions.SaveData("dailyCount", dailyCount < 7 ? (dailyCount + 1).ToString() : "1");
 			
-			DateTime date1 = Convert.ToDateTime(Functions.LoadData("startDate"));
+			DateTime date1 = Convert.ToDateTime(Functions.LoadData("startDate"), CultureInfo.InvariantCulture);
 			
 			DateTime date2 = Core.instance.now;
 			

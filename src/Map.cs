@@ -299,9 +299,8 @@ public class Map : FContainer
 		// Minutes left in the current 30-minute interval, counted from the saved energyTime.
 		// Example: 12.5 minutes elapsed leaves 17.5, shown as 17.
 		double timeSpan = 30-(now-lastTime).TotalMinutes;
-		// This uses only the seconds component of the elapsed time. When that component is 0 the
-		// label shows 60.
-		int timeSpanSec =  60 - (now-lastTime).Seconds;
+		// Seconds left in the current minute of the countdown, 59 down to 0.
+		int timeSpanSec =  (int)(timeSpan * 60) % 60;
 		
 		if (timeSpan<=0){
 			int energy = System.Convert.ToInt16(Functions.LoadData("energy"));

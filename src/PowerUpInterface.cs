@@ -294,12 +294,17 @@ public class PowerUpInterface : FContainer{
 
 	/// <summary>
 	/// Once three are picked, pressing does not highlight the tile, so there is nothing to reset
-	/// here.
+	/// here. A picked tile keeps its picked look.
 	/// </summary>
 	void HandleButtonSignalReleaseOutside (FButton obj)
 	{
 		if(selectedCount == 3){
 			return;
+		}
+		for(int i = 0;i < topButtons.Length;i++){
+			if(topButtons[i] != null && topButtons[i].data == obj.data){
+				return;
+			}
 		}
 		(obj.sprite as FQuadNode).SetElementByName("img_bg_popup_21.png");
 	}

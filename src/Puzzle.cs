@@ -39,13 +39,13 @@ public class Puzzle : FContainer
 	public float width
 	{
 		get{ return puzzle.width * scale; }
-		set{ puzzle.width = value * scale; }
+		set{ puzzle.width = value / scale; }
 	}
 	
 	public float height
 	{
 		get{ return puzzle.height * scale; }
-		set{ puzzle.height = value * scale; }
+		set{ puzzle.height = value / scale; }
 	}
 	
 	public void SetElementByName(string filename)
@@ -71,7 +71,8 @@ public class Puzzle : FContainer
 			animationTextures[i] = Futile.atlasManager.GetElementWithName("b_" + filename + (i+1) + ".png");
 		}
 		
-		// The handler is added each time this is called, but removed only once on removal.
+		// Added once however often this is called, as removal takes it off once.
+		Futile.instance.SignalUpdate -= new Action(UpdateForAnimation);
 		Futile.instance.SignalUpdate += new Action(UpdateForAnimation);
 	}
 	
@@ -87,6 +88,11 @@ public class Puzzle : FContainer
 		
 		GameObject go = Core.instance.particle_diamond;
 		
+		// A second call replaces the first effect.
+		if (part != null) {
+			Futile.instance.SignalUpdate -= Update;
+			GameObject.Destroy(clone);
+		}
 		clone = (GameObject)GameObject.Instantiate(go);
 		clone.SetActive(true);
 		part = clone.GetComponent<ParticleSystem>();
@@ -148,7 +154,7 @@ public class Puzzle : FContainer
 		ParticleSystem part = clone.GetComponent<ParticleSystem>();
 		float x = base.x - 28 + (mixWidth * 56) / 2;
 		float y = base.y - 28 + (mixHeight * 56) / 2;
-		part.transform.position = new Vector3(x, y, 1);
+		part.transform.position = new Vector3(x * Settings.spriteScale, y * Settings.spriteScale, 1);
 		part.Play();
 		// The clone destroys itself after 2 seconds; nothing else keeps a reference.
 		GameObject.Destroy(clone, 2.0f);

@@ -172,6 +172,9 @@ public class Spinner : FContainer, FSingleTouchableInterface{
 		GameObject.Destroy(topCulling);
 		GameObject.Destroy(bottomCulling);
 		GameObject.Destroy(label);
+		if(finger != null){
+			Go.killAllTweensWithTarget(finger);
+		}
 		base.HandleRemovedFromStage();
 	}
 	/// <summary>

@@ -77,8 +77,8 @@ public class energyPopup : FContainer
 		// Countdown to a 30-minute refill from the saved "energyTime". Example: 12.5 minutes
 		// elapsed gives 17.5, shown as 17.
 		double t1 = 30 - (n - t).TotalMinutes;
-		// Seconds come from the Seconds part of the elapsed time only, so they run 60 down to 1.
-		int s2 = 60 - (n - t).Seconds;
+		// Seconds left in the current minute of the countdown, 59 down to 0.
+		int s2 = (int)(t1 * 60) % 60;
 		int t2 = Mathf.FloorToInt((float) t1);
 
 		if(timerText != null) {

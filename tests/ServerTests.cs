@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -8,7 +9,7 @@ using Xunit;
 // A player past the tutorial with a character chosen, and what the system-font texts show.
 static class Seed {
 	public static void Player(int startDaysAgo = 0) {
-		Saved.Menu("startDate", DateTime.Now.AddDays(-startDaysAgo).ToString());
+		Saved.Menu("startDate", DateTime.Now.AddDays(-startDaysAgo).ToString(CultureInfo.InvariantCulture));
 	}
 
 	// Top to bottom.
@@ -53,30 +54,43 @@ public class ServerTests {
 
 	[Fact]
 	public void DailyRewardsComeOnceADayOnlyWithTheServerAndDaySevenStartsOver() {
-		Seed.Player(3);
-		Functions.SaveData("dailyCount", "7");
-		long coins = GM.getCoin();
-		Play.TapButton("button_classical1_en.png");
-		Play.TapButton("button_everyday_en.png", 1f);
-		Assert.Equal(coins + 7000, GM.getCoin());
-		Assert.Equal("1", Functions.LoadData("dailyCount"));
-		Assert.IsType<PaiHangBang>(Play.Page);
-		// The saved startDate reads back: started again the same day, the mode opens at once.
-		Play.Restart();
-		Assert.False(Core.instance.shouldShowDailyRewards);
-		Play.TapButton("button_timing1_en.png");
-		Assert.IsType<PaiHangBang>(Play.Page);
-		Functions.SaveData("startDate", DateTime.Now.AddDays(-2).ToString());
-		Play.ServerUp = false;
-		Play.Restart();
-		Play.Wait(1);
-		Assert.False(Core.instance.shouldShowDailyRewards);
+		// A phone that writes dates day first; the server's dates and the saved ones are month first.
+		CultureInfo phone = CultureInfo.CurrentCulture;
+		CultureInfo dayFirst = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		dayFirst.DateTimeFormat.ShortDatePattern = "dd/MM/yyyy";
+		CultureInfo.CurrentCulture = dayFirst;
+		try {
+			Seed.Player(3);
+			Functions.SaveData("dailyCount", "7");
+			long coins = GM.getCoin();
+			Play.TapButton("button_classical1_en.png");
+			Play.TapButton("button_everyday_en.png", 1f);
+			Assert.Equal(coins + 7000, GM.getCoin());
+			Assert.Equal("1", Functions.LoadData("dailyCount"));
+			Assert.IsType<PaiHangBang>(Play.Page);
+			// The saved startDate reads back: started again the same day, the mode opens at once.
+			Play.Restart();
+			Assert.False(Core.instance.shouldShowDailyRewards);
+			Play.TapButton("button_timing1_en.png");
+			Assert.IsType<PaiHangBang>(Play.Page);
+			Assert.True(Core.instance.HttpGetTime());
+			Assert.True(Core.instance.HttpGetTime());
+			Functions.SaveData("startDate", DateTime.Now.AddDays(-2).ToString(CultureInfo.InvariantCulture));
+			Play.ServerUp = false;
+			Play.Restart();
+			Play.Wait(1);
+			Assert.False(Core.instance.shouldShowDailyRewards);
+		} finally {
+			CultureInfo.CurrentCulture = phone;
+		}
 	}
 
 	[Fact]
 	public void SpinnerLeverPullWinsCoinsSpendsASpinAndStopsTheReels() {
 		Play.Start();
 		UnityEngine.Random.seed = 7;
+		// A double tap: the second tap comes within the button's 0.1 s delay.
+		Play.Tap(Play.Buttons("button_zhuanpan.png")[0]);
 		Play.TapButton("button_zhuanpan.png");
 		Assert.IsType<Spinner>(Play.Page);
 		long coins = GM.getCoin();
