@@ -562,10 +562,8 @@ public class Core : MonoBehaviour {
         
         foreach(KeyValuePair<string, long> pair in sortedList) {
             GCPlayer player = new GCPlayer();
-            player.playerName = pair.Key.ToString();
-            GCPlayer child = player;
-            long longValue = pair.Value;
-            child.playerScore = longValue.ToString();
+            player.playerName = pair.Key;
+            player.playerScore = pair.Value.ToString();
             foreach (DictionaryEntry item in obj)
             {
                 ArrayList arr = (ArrayList)item.Value;

@@ -115,14 +115,14 @@ public class IAP:FContainer{
                 button.y += 226;
                 button.x += 206;
                 button.SignalRelease += HandleButtonSignalRelease;
-                ((FNode)button).data = "yes";
-                ((FSprite)button.sprite).data = mapping[i]; //cat index
+                button.data = "yes";
+                button.sprite.data = mapping[i]; //cat index
                 AddChild(button);
             }
         }
         
         private void HandleButtonSignalRelease(FButton obj) {
-            int mapping = Convert.ToInt16(((FSprite)obj.sprite).data);
+            int mapping = Convert.ToInt16(obj.sprite.data);
             string itemId = mapping.ToString();
             // Suffix 3 is doubled, giving product id "...mao33". Every other index is used as is,
             // for example "...mao68".

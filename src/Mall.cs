@@ -206,13 +206,12 @@ public class Mall : FContainer {
         /// it is dismissed because TouchBegan requires popup == null.
         /// </summary>
         public void HandleButtonSignalRelease(int item) {
-            int i = item;
-            if (i >= 5) {
-                string itemId = (i + 1).ToString();
+            if (item >= 5) {
+                string itemId = (item + 1).ToString();
                 Core.IAPPurchase("com.pridelio.fangkuai.mao" + itemId);
             } else {
                 long coin = Convert.ToInt64(Functions.LoadData("coin"));
-                int price = Convert.ToInt16(prices[i]);
+                int price = Convert.ToInt16(prices[item]);
                 if (coin < price) {
                     popup = new Popup(false, "text_coinzero.png", true);
                     popup.yes.SignalRelease += HandlePopupyesSignalRelease;
@@ -226,16 +225,16 @@ public class Mall : FContainer {
                     // current page to Mall, so this only works while the Mall page is current.
                     coin -= price;
                     Functions.SaveData("coin", coin.ToString());
-                    if (i < 3) {
-                        int buyCount = Convert.ToInt16(Functions.LoadData("item-" + (i + 1)));
+                    if (item < 3) {
+                        int buyCount = Convert.ToInt16(Functions.LoadData("item-" + (item + 1)));
                         buyCount += 1;
-                        Functions.SaveData("item-" + (i + 1), buyCount.ToString());
-                        amounts[i].text = buyCount.ToString();
-                    } else if (i == 3) {
+                        Functions.SaveData("item-" + (item + 1), buyCount.ToString());
+                        amounts[item].text = buyCount.ToString();
+                    } else if (item == 3) {
                         int energy = Convert.ToInt16(Functions.LoadData("energy"));
                         energy += 1;
                         Functions.SaveData("energy", energy.ToString());
-                    } else if (i == 4) {
+                    } else if (item == 4) {
                         int energy = Convert.ToInt16(Functions.LoadData("energy"));
                         energy += 5;
                         Functions.SaveData("energy", energy.ToString());

@@ -512,7 +512,7 @@ public class Map : FContainer
 				}
 				// A friend's score modulo 100 selects a route node, and 0 maps to node 100. The
 				// path must therefore have at least 101 nodes.
-				int tag = (int) System.Convert.ToInt16(curPlayer.playerScore) % 100;
+				int tag = System.Convert.ToInt16(curPlayer.playerScore) % 100;
 				
 				if (tag==0){
 					tag = 100;
@@ -558,7 +558,7 @@ public class Map : FContainer
 					flight.isVisible =true;
 				}).floatProp("x",path.nodes[unlockedLevel].x).floatProp("y",path.nodes[unlockedLevel].y).onComplete((AbstractGoTween)=>{
 					// buttons is offset by one from level numbers, as noted where it is filled.
-					showStart((FSprite)buttons[unlockedLevel-1]);		
+					showStart(buttons[unlockedLevel-1]);		
 				}));
 			}
 			
@@ -607,14 +607,13 @@ public class Map : FContainer
 			// adds the map back as a touch target.
 			Futile.touchManager.RemoveSingleTouchTarget(this);
 			
-			Map page = (Map)Core.instance.page as Map;
+			Map page = (Map)Core.instance.page;
 			Start start = new Start();
 			start.scale = Settings.spriteScale;
 			page.AddChild(start);
 		}
 		
 		void HandleTagButtonSignalRelease(FSprite obj){
-			FSprite button = obj;
 			int energy = System.Convert.ToInt16(Functions.LoadData("energy"));
 			int infinite = System.Convert.ToInt16(Functions.LoadData("item-6"));
 			if (energy==0 && infinite==0){
@@ -633,7 +632,7 @@ public class Map : FContainer
 				Go.to(flight,1,new GoTweenConfig().setDelay(0.25f).onStart((AbstractGoTween)=>{
 					FSoundManager.PlaySound("sfx_flight");
 				}).floatProp("x",path.nodes[unlockedLevel].x).floatProp("y",path.nodes[unlockedLevel].y).onComplete((AbstractGoTween)=>{
-					showStart(button);
+					showStart(obj);
 				}));
 			}else {
 				if (Go.tweensWithTarget(flight).Count!=0){
@@ -656,7 +655,7 @@ public class Map : FContainer
 			// Only unlocked levels highlight. Locked buttons sit past index unlockedLevel-1.
 			for (int i=0,j=unlockedLevel;i<j;i++){
 				
-				Vector2 local = ((FNode)( buttons[i])).GlobalToLocal(touch.position);
+				Vector2 local = buttons[i].GlobalToLocal(touch.position);
 				
 				if ( buttons[i].textureRect.Contains(local)) {
 					buttons[i].shader = FShader.bloom2;
@@ -700,7 +699,7 @@ public class Map : FContainer
 		{
 			if (!isScrolling){
 				for ( int i = 0 ,j=unlockedLevel; i<j ; i ++){
-					Vector2 local = ((FNode)( buttons[i])).GlobalToLocal(touch.position);
+					Vector2 local = buttons[i].GlobalToLocal(touch.position);
 					
 					if ( buttons[i].textureRect.Contains(local)) {
 						HandleTagButtonSignalRelease(buttons[i]);
@@ -843,7 +842,7 @@ public class Map : FContainer
 				foreach (Goal goal in Core.instance.goals){
 			
 					int color = goal.color;
-					bool isFlour = goal.width>1?true:false;
+					bool isFlour = goal.width>1;
 					int number = goal.number;
 					
 					string imgName = string.Empty;

@@ -200,7 +200,7 @@ public class PaiHangBang : FContainer {
            	List<GCPlayer> friendList = Settings.gameMode == "classic" ? Core.instance.classicFriendList : Core.instance.survivalFriendList;
             // When there are friends, the player appears through the friend list, so "Me" is added
             // only when that list is empty.
-            bool friendExist = friendList.Count != 0 ? true : false;
+            bool friendExist = friendList.Count != 0;
             if(friendExist) {
             	friendList.ForEach((obj) => {
 	            	finalList.Add(obj);

@@ -133,7 +133,7 @@ public class PowerUpInterface : FContainer{
 		float dx = -314;
 		// Guide mode is stored as 1 and is cleared to 0 only when the player actually starts a
 		// level.
-		tutorial = PlayerPrefs.GetInt("powerupTutorial") == 1 ? true : false;
+		tutorial = PlayerPrefs.GetInt("powerupTutorial") == 1;
 		for(int j = 0;j < count;++j){
 			// Columns are 124.8 apart, so the first row's x values are -189.2, -64.4, 60.4 and
 			// 185.2.
@@ -306,7 +306,7 @@ public class PowerUpInterface : FContainer{
 				return;
 			}
 		}
-		(obj.sprite as FQuadNode).SetElementByName("img_bg_popup_21.png");
+		obj.sprite.SetElementByName("img_bg_popup_21.png");
 	}
 
 	/// <summary>
@@ -322,7 +322,7 @@ public class PowerUpInterface : FContainer{
 				total += price;
 			}
 		}
-		(spending.GetComponent<HSysLabel>() as HSysLabel).simpleSetText(total.ToString());
+		spending.GetComponent<HSysLabel>().simpleSetText(total.ToString());
 	}
 
 	/// <summary>
@@ -340,7 +340,7 @@ public class PowerUpInterface : FContainer{
 				topButtons[i] = null;
 				for(int j = 0;j < buttons.Count;j++){
 					if(buttons[j].data == obj.data){
-						(buttons[j].sprite as FQuadNode).SetElementByName("img_bg_popup_21.png");
+						buttons[j].sprite.SetElementByName("img_bg_popup_21.png");
 						FSoundManager.PlaySound("sfx_button_click1");
 						break;
 					}
@@ -422,7 +422,7 @@ public class PowerUpInterface : FContainer{
 			return;
 		}
 
-		(obj.sprite as FQuadNode).SetElementByName("img_bg_popup_20.png");
+		obj.sprite.SetElementByName("img_bg_popup_20.png");
 	}
 	/// <summary>
 	/// These GameObjects and the looping finger tween are not owned by Futile, so they must be

@@ -72,8 +72,8 @@ public class Puzzle : FContainer
 		}
 		
 		// Added once however often this is called, as removal takes it off once.
-		Futile.instance.SignalUpdate -= new Action(UpdateForAnimation);
-		Futile.instance.SignalUpdate += new Action(UpdateForAnimation);
+		Futile.instance.SignalUpdate -= UpdateForAnimation;
+		Futile.instance.SignalUpdate += UpdateForAnimation;
 	}
 	
 	private void UpdateForAnimation(){

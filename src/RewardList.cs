@@ -42,9 +42,7 @@ public class RewardList : FContainer {
 			// The 0.1 s delay lets the progress overlay draw before HttpGetTime runs on this
 			// thread.
 			Core.instance.DelayToExecute(0.1f, delegate {
-				bool funcReturn = Core.instance.HttpGetTime();
-				
-				if(funcReturn == true) {
+				if(Core.instance.HttpGetTime()) {
 					Core.instance.GoToPage(new Spinner(prev));
 				}else{
 					Core.instance.GoToPage(new Spinner("intro"));

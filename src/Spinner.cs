@@ -271,15 +271,13 @@ public class Spinner : FContainer, FSingleTouchableInterface{
 		// stays intact.
 		float l = 82 - avatars[x][t].y;
 		for(int jj = 0; jj < rseq.Length; jj++){
-			int tmp = x;
-			int tmp2 = t;
-			int tmp3 = jj;
+			int index = jj;
 			Go.to(avatars[x][jj], 0.25f, new GoTweenConfig().floatProp("y", avatars[x][jj].y + l).setEaseType(GoEaseType.ExpoOut)
 			      .onComplete(delegate(AbstractGoTween obj) {
 				// The banner, status refresh and coin label run once, when the right reel's target
 				// sprite finishes its tween.
-				if(tmp == 2){
-					if(tmp3 == tmp2){
+				if(x == 2){
+					if(index == t){
 						Core.instance.Invoke(0.25f, delegate {
 							Banner banner = new Banner(mapping[result].ToString());
 							AddChild(banner);
@@ -287,7 +285,7 @@ public class Spinner : FContainer, FSingleTouchableInterface{
 						Core.instance.Invoke(0.75f, delegate {
 							UpdateStatusWord();
 						});
-						coin.text = Functions.LoadData("coin").ToString();
+						coin.text = Functions.LoadData("coin");
 					}
 				}
 			})

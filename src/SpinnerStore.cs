@@ -60,9 +60,7 @@ public class SpinnerStore : FContainer {
 			// The delay allows the progress overlay to appear first. If HttpGetTime fails, the
 			// player goes to Intro instead of returning to the wheel.
 			Core.instance.DelayToExecute(0.1f, delegate {
-				bool funcReturn = Core.instance.HttpGetTime();
-				
-				if(funcReturn != true) {
+				if(!Core.instance.HttpGetTime()) {
 					Core.instance.GoToPage(new Intro());
 				}else{
 					Core.instance.GoToPage(new Spinner(prev));

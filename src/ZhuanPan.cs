@@ -182,8 +182,7 @@ public class ZhuanPan : FContainer
 			itemIndex = UnityEngine.Random.Range(9, 12);
 		}
 		
-		float g1 = array[itemIndex];
-		return goal + g1;
+		return goal + array[itemIndex];
 	}
 
 	private void Update() {
