@@ -32,14 +32,14 @@ public class Spinner : FContainer, FSingleTouchableInterface{
 		_prev = prev;
 		FSprite bg = new FSprite("bg.png");
 		AddChild(bg);
-		FSprite bute = new FSprite("img_ui_bottom.png");
-		bute.y -= bg.textureRect.height / 2;
-		bute.y += bute.height / 2;
-		AddChild(bute);
-		FSprite tute = new FSprite("img_ui_top.png");
-		tute.y += bg.textureRect.height / 2;
-		tute.y -= tute.height / 2;
-		AddChild(tute);
+		FSprite bottom = new FSprite("img_ui_bottom.png");
+		bottom.y -= bg.textureRect.height / 2;
+		bottom.y += bottom.height / 2;
+		AddChild(bottom);
+		FSprite top = new FSprite("img_ui_top.png");
+		top.y += bg.textureRect.height / 2;
+		top.y -= top.height / 2;
+		AddChild(top);
 		FSprite ribbon = new FSprite("img_bg_popup_10.png");
 		ribbon.y += ribbon.height / 2;
 		ribbon.y += 312;
@@ -135,8 +135,8 @@ public class Spinner : FContainer, FSingleTouchableInterface{
 			Futile.instance.SignalUpdate += Update;
 		};
 		if(Settings.is_9x16){
-			tute.y += 56;
-			bute.y -= 56;
+			top.y += 56;
+			bottom.y -= 56;
 			coin.y += 56;
 			ribbon.y += 56;
 		}
@@ -293,15 +293,15 @@ public class Spinner : FContainer, FSingleTouchableInterface{
 		}
 	}
 	void UpdateTimer(){
-		DateTime ss = Convert.ToDateTime(Functions.LoadData("fakeSpinnerTime"));//spin time
-		DateTime cc = DateTime.Now;//current time
+		DateTime spinTime = Convert.ToDateTime(Functions.LoadData("fakeSpinnerTime"));
+		DateTime now = DateTime.Now;
 		// Hours left of a 4-hour wait since the stored spin time; e.g. 1.5 h elapsed gives 2.5,
 		// shown as hrs 2.
-		double countDown = 4 - cc.Subtract(ss).TotalHours;
+		double countDown = 4 - now.Subtract(spinTime).TotalHours;
 		int hrs = Mathf.FloorToInt((float)countDown);
 		// mins and secs count down within the current hour; at 0 elapsed seconds secs shows 60.
-		int mins = 60 - (cc.Subtract(ss).Minutes + 1);
-		int secs = 60 - cc.Subtract(ss).Seconds;
+		int mins = 60 - (now.Subtract(spinTime).Minutes + 1);
+		int secs = 60 - now.Subtract(spinTime).Seconds;
 		// Outside (0, 4.1] the wait is over or the clock looks off, so time is rechecked with the
 		// server; on failure it goes to Intro, and with spins available it reloads the page.
 		if(countDown <= 0 || countDown > 4.1f){

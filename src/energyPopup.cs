@@ -18,12 +18,12 @@ public class energyPopup : FContainer
 		bg.scale /= Settings.spriteScale;
 		AddChild(bg);
 
-		FSprite s0 = new FSprite("img_bg_popup2.png");
-		AddChild(s0);
+		FSprite board = new FSprite("img_bg_popup2.png");
+		AddChild(board);
 
-		FSprite s2 = new FSprite(Functions.Localized("img_bg_popup2_03.png"));
-		s2.y += 92;
-		AddChild(s2);
+		FSprite title = new FSprite(Functions.Localized("img_bg_popup2_03.png"));
+		title.y += 92;
+		AddChild(title);
 		
 		FSprite timer = new FSprite(Functions.Localized("img_bg_popup2_07.png"));
 		timer.y += timer.height / 2;
@@ -71,21 +71,21 @@ public class energyPopup : FContainer
 	
 	private void Update() {
 
-		DateTime t = Convert.ToDateTime(Functions.LoadData("energyTime"));
-		DateTime n = System.DateTime.Now;
+		DateTime lastTime = Convert.ToDateTime(Functions.LoadData("energyTime"));
+		DateTime now = System.DateTime.Now;
 		
 		// Countdown to a 30-minute refill from the saved "energyTime". Example: 12.5 minutes
 		// elapsed gives 17.5, shown as 17.
-		double t1 = 30 - (n - t).TotalMinutes;
+		double timeSpan = 30 - (now - lastTime).TotalMinutes;
 		// Seconds left in the current minute of the countdown, 59 down to 0.
-		int s2 = (int)(t1 * 60) % 60;
-		int t2 = Mathf.FloorToInt((float) t1);
+		int seconds = (int)(timeSpan * 60) % 60;
+		int minutes = Mathf.FloorToInt((float) timeSpan);
 
 		if(timerText != null) {
-			if(t1 < 0) {
+			if(timeSpan < 0) {
 				timerText.Text = "0:00";	
 			} else {
-				timerText.Text = t2 + ":" + ((s2 < 10) ? "0" + s2 : "" + s2);
+				timerText.Text = minutes + ":" + ((seconds < 10) ? "0" + seconds : "" + seconds);
 			}
 		}
 	
