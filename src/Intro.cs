@@ -53,7 +53,7 @@ public class Intro : FContainer
 		AddChild(logo);
 		
 		HButton sina = null;
-		HButton google = null;
+		HButton gameCenter = null;
 		
 		if(Application.platform != RuntimePlatform.Android) 
 		{
@@ -72,12 +72,12 @@ public class Intro : FContainer
 			
 			AddChild(sina);
 			
-			google = new HButton("button_gamecenter.png");
-			google.scale = Settings.spriteScale;
-			google.y = sina.y;
-			google.x += 266 * Settings.spriteScale;
+			gameCenter = new HButton("button_gamecenter.png");
+			gameCenter.scale = Settings.spriteScale;
+			gameCenter.y = sina.y;
+			gameCenter.x += 266 * Settings.spriteScale;
 			
-			google.SignalRelease += delegate(FButton obj) {
+			gameCenter.SignalRelease += delegate(FButton obj) {
 				
 				if(daily != null)
 					return;
@@ -85,7 +85,7 @@ public class Intro : FContainer
 				Core.GCshowLeaderboard("com.pridelio.fangkuai.survival");
 			};
 			
-			AddChild(google);
+			AddChild(gameCenter);
 		}
 		
 		if(PlayerPrefs.GetString("tutorial") == "off")
@@ -234,9 +234,9 @@ public class Intro : FContainer
 				
 				if(!Core.instance.HttpGetTime())
 				{
-					Popup popu3 = new Popup(true, "c_13.png", true);
+					Popup popup = new Popup(true, "c_13.png", true);
 
-					AddChild(popu3);
+					AddChild(popup);
 
 					Debug.Log("No connection");
 				}
@@ -270,8 +270,8 @@ public class Intro : FContainer
 			if(sina != null)
 				sina.y += 56 * Settings.spriteScale;
 
-			if(google != null)
-				google.y += 56 * Settings.spriteScale;
+			if(gameCenter != null)
+				gameCenter.y += 56 * Settings.spriteScale;
 
 			copyright.y -= 56 * Settings.spriteScale;
 			store.y -= 56 * Settings.spriteScale;
@@ -428,22 +428,22 @@ public class Intro : FContainer
 	
 	private void HandleButtonRelease(FButton obj)
 	{
-		string i = (string)obj.data;
+		string name = (string)obj.data;
 		
 		if(daily != null)
 			return;
 		
-		if(i == "top")
+		if(name == "top")
 		{
 			obj.SignalRelease -= HandleButtonRelease;
 		}
-		else if(i == "setup")
+		else if(name == "setup")
 		{
 			
 			obj.SignalRelease -= HandleButtonRelease;
 			Core.instance.GoToPage(new Setup("intro"));
 		}
-		else if(i == "moregame")
+		else if(name == "moregame")
 		{
 			if(Application.platform == RuntimePlatform.IPhonePlayer)
 			{
@@ -458,7 +458,7 @@ public class Intro : FContainer
 				return;
 			}
 		}
-		else if(i == "store")
+		else if(name == "store")
 		{
 			Core.instance.GoToPage(new Mall("intro"));
 			return;
@@ -562,13 +562,13 @@ public class Intro : FContainer
 			
 			Functions.SaveData("dailyCount", dailyCount < 7 ? (dailyCount + 1).ToString() : "1");
 			
-			DateTime date1 = Convert.ToDateTime(Functions.LoadData("startDate"), CultureInfo.InvariantCulture);
+			DateTime startDate = Convert.ToDateTime(Functions.LoadData("startDate"), CultureInfo.InvariantCulture);
 			
-			DateTime date2 = Core.instance.now;
+			DateTime now = Core.instance.now;
 			
-			string date3 = date2.Month + "/" + date2.Day + "/" + date2.Year + " " + date1.Hour + ":" + date1.Minute + ":" + date1.Second;
+			string newStartDate = now.Month + "/" + now.Day + "/" + now.Year + " " + startDate.Hour + ":" + startDate.Minute + ":" + startDate.Second;
 			
-			Functions.SaveData("startDate", date3);
+			Functions.SaveData("startDate", newStartDate);
 			
 			coin.text = newCoin;
 			
