@@ -570,19 +570,19 @@ public class PauseLayer:FContainer {
 			Core.instance.GoToPage(new Intro());
 		}
 	}
-	void HandlePopupyesSignalRelease1 (FButton obj)
-	{// restart
+	void HandleRestartPopupyesSignalRelease (FButton obj)
+	{
 		// The restart confirmation only proceeds to the energy check in level mode; other modes
 		// restart straight away.
-		obj.SignalRelease -= HandlePopupyesSignalRelease1;
+		obj.SignalRelease -= HandleRestartPopupyesSignalRelease;
 		if(Settings.gameMode == "guanka") {
 			reduceEnergy();
-			var count = System.Convert.ToInt16(Functions.LoadData("energy"));
-			var count3 = System.Convert.ToInt16(Functions.LoadData("item-6"));
+			var energy = System.Convert.ToInt16(Functions.LoadData("energy"));
+			var infinite = System.Convert.ToInt16(Functions.LoadData("item-6"));
 			// When both the stored energy and the stored "item-6" count read zero after spending,
 			// the layer closes and an energy popup is shown on the current page instead of
 			// starting a new Game.
-			if(Settings.gameMode == "guanka" && count == 0 && count3==0) {
+			if(Settings.gameMode == "guanka" && energy == 0 && infinite==0) {
 				pauseContainer.RemoveFromContainer();
 				popup.RemoveFromContainer();
 				this.RemoveFromContainer();
@@ -614,15 +614,15 @@ public class PauseLayer:FContainer {
 		}
 		popup = new Popup(false,text,false);
 		popup.scale = Settings.spriteScale;
-		popup.yes.SignalRelease += HandlePopupyesSignalRelease1;
-		popup.no.SignalRelease += HandlePopupnoSignalRelease1;
+		popup.yes.SignalRelease += HandleRestartPopupyesSignalRelease;
+		popup.no.SignalRelease += HandleRestartPopupnoSignalRelease;
 		this.AddChild(popup);
 		pauseContainer.isVisible = false;
 		
 	}
-	void HandlePopupnoSignalRelease1 (FButton obj)
+	void HandleRestartPopupnoSignalRelease (FButton obj)
 	{
-		obj.SignalRelease -= HandlePopupnoSignalRelease1;
+		obj.SignalRelease -= HandleRestartPopupnoSignalRelease;
 
 		pauseContainer.isVisible = true;
 		
