@@ -113,10 +113,10 @@ public class CharacterSelecting : FContainer
 			
 			FSprite btn = new FSprite("button_cha_lock.png");
 
-			string csV = Functions.LoadData("unlockedCharacters");
-			CharactersSeq = csV.Split(',');
+			string unlocked = Functions.LoadData("unlockedCharacters");
+			CharactersSeq = unlocked.Split(',');
 
-			int btn_y = 0;
+			int characterId = 0;
 
 			//完成按钮
 			_done = new HButton(Functions.Localized("button_done1.png"));
@@ -131,23 +131,23 @@ public class CharacterSelecting : FContainer
 			{
 				for(int i = 0; i < 5; i++)
 				{
-					btn_y ++;
+					characterId ++;
 					
 					HButton b = new HButton("button_cha_lock.png");
 					b.x += i * btn.width - 280 + btn.width / 2;
 					b.y -= j * btn.height;
 					b.y += btn.height * 2;
-					b.data = btn_y;
+					b.data = characterId;
 					b.SignalRelease += HandleCharButtonSignalRelease;
 					
 					string btname = "button_cha_lock.png";
 					
 					for(int k = 0; k < CharactersSeq.Length; k ++)
 					{
-						if(CharactersSeq[k] == btn_y.ToString())
+						if(CharactersSeq[k] == characterId.ToString())
 						{
 							btname = "button_cha_unlock.png";
-							FSprite cha = new FSprite("chahead" + btn_y + ".png");
+							FSprite cha = new FSprite("chahead" + characterId + ".png");
 							cha.x = b.x - 4;
 							cha.y = b.y + 4;
 							AddChild(cha);
@@ -190,9 +190,9 @@ public class CharacterSelecting : FContainer
 		
 		private void Handle_doneSignalRelease(FButton obj)
 		{
-			int size = Convert.ToInt16(Functions.LoadData("selectedCharacter"));
+			int current = Convert.ToInt16(Functions.LoadData("selectedCharacter"));
 
-			if(_selected != 0 && size == 0)
+			if(_selected != 0 && current == 0)
 			{
 				Functions.SaveData("selectedCharacter", _selected.ToString());
 				if(Settings.gameMode == "guanka")
@@ -208,7 +208,7 @@ public class CharacterSelecting : FContainer
 
 			if(_selected != 0 )
 			{
-				if(_selected != size)
+				if(_selected != current)
 				{
 					bool isUnlocked = Functions.LoadData("c" + _selected + "b") == "true";
 					

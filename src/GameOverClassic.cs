@@ -114,12 +114,12 @@ public class GameOverClassic : FContainer
 		content = Functions.Localized(content);
 				
 			
-			FSprite login = new FSprite("nhead" + Functions.LoadData("selectedCharacter") + "n.png");
-			login.scale = 0.7f;
-			login.y = login.height/2 + 144;
-			login.x -= login.width/2;
-			login.x -= 88f;
-			AddChild(login);
+			FSprite head = new FSprite("nhead" + Functions.LoadData("selectedCharacter") + "n.png");
+			head.scale = 0.7f;
+			head.y = head.height/2 + 144;
+			head.x -= head.width/2;
+			head.x -= 88f;
+			AddChild(head);
 			
 			
 			// Paint circular players
@@ -206,9 +206,9 @@ public class GameOverClassic : FContainer
 		    }
 		    
 		    // Android gets a plain back bar and no share button, so share stays null there.
-		    bool isLargeScreen = Application.platform == RuntimePlatform.Android;
+		    bool isAndroid = Application.platform == RuntimePlatform.Android;
 		    FSprite backBg = null;
-		    if(isLargeScreen) {
+		    if(isAndroid) {
 				backBg = new FSprite("img_bg_popup_4.png");
 			    backBg.y += backBg.height/2 - 376;
 			    AddChild(backBg);
@@ -227,7 +227,7 @@ public class GameOverClassic : FContainer
 
 		    HButton back = new HButton(Functions.Localized("button_backtogame.png"));
 		    back.y += back.sprite.height/2 - 362;
-		    back.x = isLargeScreen ? 0 : 144;
+		    back.x = isAndroid ? 0 : 144;
 		    back.SignalRelease +=  delegate(FButton obj) {
 		        
 				// In the tutorial, a player with a spin chance goes to the spinner if the server

@@ -65,15 +65,15 @@ public class HLabel : FContainer
 	private void Init ()
 	{
 		Futile.atlasManager.LoadImage("Images/" + _imageName);
-		FAtlasElement a1 = Futile.atlasManager.GetElementWithName("Images/" + _imageName);
-		float width = a1.sourceRect.width;
-		textureHeight = a1.sourceRect.height;
+		FAtlasElement strip = Futile.atlasManager.GetElementWithName("Images/" + _imageName);
+		float width = strip.sourceRect.width;
+		textureHeight = strip.sourceRect.height;
 		// Example: a 300 px strip with 10 glyphs gives 30 px per glyph and a UV step of 0.1.
 		this.eachCharacterWidth = width / _charNum;
 		float uvOffset = 1f / _charNum;
 		for (int i = 0; i < _charNum; i++) {
 			float diffx = i * uvOffset;
-			FAtlasElement character = a1.Clone();
+			FAtlasElement character = strip.Clone();
 			character.uvBottomLeft = new UnityEngine.Vector2(diffx, 0f);
 			character.uvBottomRight = new UnityEngine.Vector2(diffx + uvOffset, 0f);
 			character.uvTopLeft = new UnityEngine.Vector2(diffx, 1f);
@@ -90,13 +90,13 @@ public class HLabel : FContainer
 		// element's own UV span, not from 0..1.
 		float diff = (atlasEle.uvTopRight.x - atlasEle.uvTopLeft.x) / _charNum;
 		for (int i = 0, len = _charNum; i < len; i++) {
-			float x = atlasEle.uvTopLeft.x + diff * i;
-			float y = x + diff;
+			float left = atlasEle.uvTopLeft.x + diff * i;
+			float right = left + diff;
 			FAtlasElement character = atlasEle.Clone();
-			character.uvBottomLeft = new UnityEngine.Vector2(x, atlasEle.uvBottomLeft.y);
-			character.uvTopLeft = new UnityEngine.Vector2(x, atlasEle.uvTopLeft.y);
-			character.uvBottomRight = new UnityEngine.Vector2(y, atlasEle.uvBottomRight.y);
-			character.uvTopRight = new UnityEngine.Vector2(y, atlasEle.uvTopRight.y);
+			character.uvBottomLeft = new UnityEngine.Vector2(left, atlasEle.uvBottomLeft.y);
+			character.uvTopLeft = new UnityEngine.Vector2(left, atlasEle.uvTopLeft.y);
+			character.uvBottomRight = new UnityEngine.Vector2(right, atlasEle.uvBottomRight.y);
+			character.uvTopRight = new UnityEngine.Vector2(right, atlasEle.uvTopRight.y);
 			this.characterArray[i] = character;
 		}
 	}
@@ -109,8 +109,8 @@ public class HLabel : FContainer
 			// Only '0'..'9' map to a glyph: subtracting 48 turns '7' into index 7. Any other
 			// character, or a digit at or above _charNum, indexes outside characterArray.
 			byte num = Convert.ToByte(character);
-			string empty = _isInAtlas ? _imageName : "Images/" + _imageName;
-			FSprite symbol = new FSprite(empty);
+			string elementName = _isInAtlas ? _imageName : "Images/" + _imageName;
+			FSprite symbol = new FSprite(elementName);
 			symbol.element = characterArray[num - 48];
 			symbol.width = eachCharacterWidth;
 			AddChild(symbol);

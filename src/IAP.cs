@@ -77,8 +77,8 @@ public class IAP:FContainer{
             bgPopup.y += 56f;
             quit.y -= 36f;
         }
-        checkUselessThing();
-		// Stored on Core, presumably so purchase callbacks can reach UpdateCoin.
+        checkFirstPurchase();
+		// Stored on Core so that purchase callbacks can reach UpdateCoin.
 		Core.instance.iapCache = this;
 	}
 	
@@ -86,7 +86,7 @@ public class IAP:FContainer{
 		coin.text = Functions.LoadData("coin");
 	}
 	
-	private void checkUselessThing(){
+	private void checkFirstPurchase(){
         if (Functions.LoadData("showAD") == "true") {
             firstPurchasePopup first = new firstPurchasePopup(1);
             first.scale = Settings.spriteScale;
@@ -122,11 +122,11 @@ public class IAP:FContainer{
         }
         
         private void HandleButtonSignalRelease(FButton obj) {
-            int mapping = Convert.ToInt16(obj.sprite.data);
-            string itemId = mapping.ToString();
+            int suffix = Convert.ToInt16(obj.sprite.data);
+            string itemId = suffix.ToString();
             // Suffix 3 is doubled, giving product id "...mao33". Every other index is used as is,
             // for example "...mao68".
-            if(mapping == 3){
+            if(suffix == 3){
                 itemId = itemId + itemId;
             }
 			Core.IAPPurchase("com.pridelio.fangkuai.mao"+itemId);

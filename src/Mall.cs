@@ -155,8 +155,8 @@ public class Mall : FContainer {
                     // One-time items with stored flag 0 get a button. A flag of 1 means already
                     // bought, and the button is removed again below, so no button appears for
                     // owned items.
-                    int tempSymbol = Convert.ToInt16(Functions.LoadData("item-" + (i + 1)));
-                    if (tempSymbol == 0) {
+                    int bought = Convert.ToInt16(Functions.LoadData("item-" + (i + 1)));
+                    if (bought == 0) {
                         AddChild(buyButton);
                         buttons.Add(buyButton);
                     }
@@ -174,8 +174,8 @@ public class Mall : FContainer {
                 }
 
                 if (i >= 5) {
-                    int tempSymbol = Convert.ToInt16(Functions.LoadData("item-" + (i + 1)));
-                    if (tempSymbol == 1) {
+                    int bought = Convert.ToInt16(Functions.LoadData("item-" + (i + 1)));
+                    if (bought == 1) {
                         buyButton.RemoveFromContainer();
                     }
                 }

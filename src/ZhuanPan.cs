@@ -75,27 +75,27 @@ public class ZhuanPan : FContainer
 				.onComplete(delegate(AbstractGoTween tween){
 					FSoundManager.PlaySound("success-1");
 					
-					FSprite coin2;
+					FSprite prize;
 					if (itemIndex == 0) {
-						coin2 = new FSprite("parts_coin500.png");
+						prize = new FSprite("parts_coin500.png");
 						Core.instance.gainAmount("coin", 500);
 					} else if (itemIndex == 1) {
-						coin2 = new FSprite("parts_Lightning.png");
+						prize = new FSprite("parts_Lightning.png");
 						Core.instance.gainAmount("item-1", 1);
 					} else if (itemIndex == 2) {
-						coin2 = new FSprite("parts_coin200.png");
+						prize = new FSprite("parts_coin200.png");
 						Core.instance.gainAmount("coin", 200);
 					} else if (itemIndex >= 3 && itemIndex <= 4) {
-						coin2 = new FSprite("parts_Diamond.png");
+						prize = new FSprite("parts_Diamond.png");
 						Core.instance.gainAmount("item-3", 1);
 					} else if (itemIndex >= 5 && itemIndex <= 7) {
-						coin2 = new FSprite("parts_Frozen.png");
+						prize = new FSprite("parts_Frozen.png");
 						Core.instance.gainAmount("item-2", 1);
 					} else if (itemIndex == 8) {
-						coin2 = new FSprite("parts_coin100.png");
+						prize = new FSprite("parts_coin100.png");
 						Core.instance.gainAmount("coin", 100);
 					} else {
-						coin2 = new FSprite("parts_coin50.png");
+						prize = new FSprite("parts_coin50.png");
 						Core.instance.gainAmount("coin", 50);
 					}
 					
@@ -104,10 +104,10 @@ public class ZhuanPan : FContainer
 					FSprite star = new FSprite("img_fx_light.png");
 					zhuanpan.AddChild(star);
 					
-					coin2.scale = 0f;
-					zhuanpan.AddChild(coin2);
+					prize.scale = 0f;
+					zhuanpan.AddChild(prize);
 					
-					Go.to(coin2, 0.8f, new GoTweenConfig().setDelay(0.25f)
+					Go.to(prize, 0.8f, new GoTweenConfig().setDelay(0.25f)
 						.floatProp("scale", 1f)
 						.floatProp("alpha", 1f)
 						.setEaseType(GoEaseType.BackOut));
@@ -117,11 +117,11 @@ public class ZhuanPan : FContainer
 						.onComplete(delegate(AbstractGoTween tween2){
 							Go.to(star, 0.75f, new GoTweenConfig().floatProp("alpha", 0f));
 							
-							Go.to(coin2, 0.75f, new GoTweenConfig().floatProp("alpha", 0f).onComplete(delegate(AbstractGoTween tween3){ 
+							Go.to(prize, 0.75f, new GoTweenConfig().floatProp("alpha", 0f).onComplete(delegate(AbstractGoTween tween3){ 
 								start.isVisible = true;
 								start.isEnable = true;
 								star.RemoveFromContainer();
-								coin2.RemoveFromContainer();
+								prize.RemoveFromContainer();
 							}));
 					}));
 					
@@ -163,10 +163,10 @@ public class ZhuanPan : FContainer
 		int randValue = UnityEngine.Random.Range(0, 100);
 		float goal = 360 * 8;
 		
-		// 12 slots of 30 degrees. array maps itemIndex to its slot angle: index 0 lands at 300
+		// 12 slots of 30 degrees. angles maps itemIndex to its slot angle: index 0 lands at 300
 		// degrees and index 1 at 0.
 		float diff = 360 / 12;
-		float[] array = {diff * 10, diff * 0, 
+		float[] angles = {diff * 10, diff * 0, 
 			diff * 5, diff * 2, diff * 7, diff * 4, diff * 9, diff * 11,
 			diff * 6, diff * 1, diff * 3, diff * 8};
 			
@@ -182,7 +182,7 @@ public class ZhuanPan : FContainer
 			itemIndex = UnityEngine.Random.Range(9, 12);
 		}
 		
-		return goal + array[itemIndex];
+		return goal + angles[itemIndex];
 	}
 
 	private void Update() {
