@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// The pause layer over a running round (job 8).
+// The pause layer over a running round.
 public class PauseTests {
 	[Fact]
 	public void PauseFreezesTheRoundUntilResumed() {

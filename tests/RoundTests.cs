@@ -4,7 +4,7 @@ using Host;
 using UnityEngine;
 using Xunit;
 
-// Rounds of the Game page (job 7) and their result screens (job 9).
+// Rounds of the Game page and their result screens.
 public class RoundTests {
 	// A round opened the way the power-up picker opens it; seeded so its pairs are known.
 	public static Game Open(int seed, string mode, string level = "1", params int[] powerUps) {
