@@ -542,8 +542,8 @@ public class Core : MonoBehaviour {
     {
         Hashtable obj = (Hashtable)MiniJSON.jsonDecode(json);
         string catagory = obj["cate"].ToString();
-        List<GCPlayer> List = catagory=="com.pridelio.fangkuai.highscore" ? classicFriendList : (catagory=="com.pridelio.fangkuai.survival" ? survivalFriendList : roadFriendList);
-        List.Clear();
+        List<GCPlayer> list = catagory=="com.pridelio.fangkuai.highscore" ? classicFriendList : (catagory=="com.pridelio.fangkuai.survival" ? survivalFriendList : roadFriendList);
+        list.Clear();
 
         obj.Remove("cate");
 
@@ -573,7 +573,7 @@ public class Core : MonoBehaviour {
                 }
             }
 
-            List.Add(player);
+            list.Add(player);
 
             string fname = player.playerID.Replace(":", "_");
             string avarFilePath = Application.persistentDataPath + "/" + fname + ".png";

@@ -28,10 +28,10 @@ public class GameoverLayer : FContainer
 	{
 		// The round counter is read before it is incremented, so the iOS review prompt fires on
 		// rounds 0, 5, 10, and so on of the stored count, including the very first round.
-		int times = PlayerPrefs.GetInt("roundCount");
-		PlayerPrefs.SetInt("roundCount", times + 1);
+		int roundCount = PlayerPrefs.GetInt("roundCount");
+		PlayerPrefs.SetInt("roundCount", roundCount + 1);
 		if (Application.platform == RuntimePlatform.IPhonePlayer) {
-			if(times % 5 == 0)
+			if(roundCount % 5 == 0)
 			{
 				if (Functions.LoadData("reviewed") == "no")
 				{
@@ -145,21 +145,21 @@ public class GameoverLayer : FContainer
         #endregion
         
         #region bg
-        // Any status other than the three handled here leaves rt empty, and that empty name is
-        // then localized and used as the sprite name.
-        string rt = string.Empty;
+        // Any status other than the three handled here leaves titleName empty, and that empty name
+        // is then localized and used as the sprite name.
+        string titleName = string.Empty;
         if (status == "win") {
-            rt = "img_bg_popup_16.png";
+            titleName = "img_bg_popup_16.png";
         } else if (status == "lose") {
-            rt = "img_bg_popup_17.png";
+            titleName = "img_bg_popup_17.png";
         } else if (status == "gameover") {
-            rt = "img_bg_popup_14.png";
+            titleName = "img_bg_popup_14.png";
         }
-        rt = Functions.Localized(rt);
-        FSprite notitle = new FSprite(rt);
-        notitle.y = notitle.height / 2 - 20;
-        notitle.x = 96;
-        AddChild(notitle);
+        titleName = Functions.Localized(titleName);
+        FSprite title = new FSprite(titleName);
+        title.y = title.height / 2 - 20;
+        title.x = 96;
+        AddChild(title);
         #endregion
   
         #region cute pic
@@ -226,19 +226,19 @@ public class GameoverLayer : FContainer
             bottom.y += 40;
             scoreLabel.y += 40;
             coinLabel.y += 40;
-            notitle.y += 40;
+            title.y += 40;
             cutepic.y += 40;
             coinSprite.y += 40;
         }
 
         #region button
-        FSprite btn1 = new FSprite("img_bg_popup_4.png");
-        btn1.y = btn1.height / 2 - 376;
-        AddChild(btn1);
+        FSprite buttonBg = new FSprite("img_bg_popup_4.png");
+        buttonBg.y = buttonBg.height / 2 - 376;
+        AddChild(buttonBg);
 
         HButton goto_the_road = new HButton(Functions.Localized("button_backtogame.png"));
-        goto_the_road.y = btn1.y + 4f;
-        goto_the_road.x = btn1.x - 4f;
+        goto_the_road.y = buttonBg.y + 4f;
+        goto_the_road.x = buttonBg.x - 4f;
         goto_the_road.SignalRelease += delegate(FButton obj) {
             if (status == "win") {
                 // The target is the level just below the unlocked one, which is the level this win
@@ -289,7 +289,7 @@ public class GameoverLayer : FContainer
             lower.y -= 56f;
             coinTotal.y += 56f;
             bgPopup.y += 56f;
-            btn1.y -= 36f;
+            buttonBg.y -= 36f;
             goto_the_road.y -= 36f;
         }
         // This subscription is removed in HandleRemovedFromStage. Without that removal, Update

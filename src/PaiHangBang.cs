@@ -106,9 +106,9 @@ public class PaiHangBang : FContainer {
 		// The scroll view needs the back sprite's render queue for its depth masks, and that queue
 		// only exists once the sprite has a render layer, so the list is built in this callback.
 		back.sprite.HandleFRenderLayerAddedCallback = () => {
-		    ScrollView svonly = new ScrollView();
-		    AddChild(svonly);
-		    svonly.SetMask(back.sprite._renderLayer._gameObject.renderer.material.renderQueue);
+		    ScrollView scrollView = new ScrollView();
+		    AddChild(scrollView);
+		    scrollView.SetMask(back.sprite._renderLayer._gameObject.renderer.material.renderQueue);
 		};
 		
 		// Taller 9:16 screens push the top bar and coin display up 56 and the bottom buttons down
